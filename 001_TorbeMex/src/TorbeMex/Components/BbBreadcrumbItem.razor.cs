@@ -1,0 +1,74 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
+
+namespace TorbeMex.Components;
+
+/// <summary>
+/// Wraps individual breadcrumb content, typically a link or text element.
+/// </summary>
+/// <example>
+/// <code>
+/// &lt;BbBreadcrumbItem&gt;
+///     &lt;BbBreadcrumbLink Href="/products"&gt;Products&lt;/BbBreadcrumbLink&gt;
+/// &lt;/BbBreadcrumbItem&gt;
+/// </code>
+/// </example>
+public class BbBreadcrumbItem : ComponentBase
+{
+    [CascadingParameter]
+    public BbBreadcrumbList? List { get; set; }
+
+    [Parameter]
+    public string? Class { get; set; }
+
+    [Parameter(CaptureUnmatchedValues = true)]
+    public Dictionary<string, object>? AdditionalAttributes { get; set; }
+
+    private string CssClass => ClassNames.cn(
+        "inline-flex items-center gap-1.5",
+        Class);
+    [Parameter]
+    public RenderFragment? ChildContent { get; set; }
+
+    /// <summary>
+    /// This stays 0 unless the cascaded list has AutoSeparator on, so no separator is rendered in
+    /// that case.
+    /// </summary>
+    private int _itemIndex;
+
+    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    {
+        var __list = List;
+        // A separator goes before every registered item except the first, so three items yield two
+        // separators. Without AutoSeparator, or outside a list, no separator is emitted.
+        if (__list is not null && __list.AutoSeparator && _itemIndex > 0)
+        {
+            __builder.OpenComponent<BbBreadcrumbSeparator>(0);
+            __builder.AddAttribute(1, "ChildContent", (RenderFragment)((__builder2) => {
+                __builder2.AddContent(2, List.SeparatorContent);
+            }));
+            __builder.CloseComponent();
+        }
+        // The separator is a sibling of this li, not a child, so both sit directly inside the
+        // list.
+        __builder.OpenElement(3, "li");
+        __builder.AddAttribute(4, "class", CssClass);
+        __builder.AddMultipleAttributes(5, AdditionalAttributes);
+        __builder.AddContent(6, ChildContent);
+        __builder.CloseElement();
+    }
+
+    /// <summary>
+    /// The index is taken on each parameter set, so it follows the order in which items receive
+    /// parameters after the list resets its counter.
+    /// </summary>
+    protected override void OnParametersSet()
+    {
+        var list = List;
+        if (list?.AutoSeparator == true)
+        {
+            _itemIndex = List.RegisterItem();
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
+
+namespace TorbeMex.Components;
+
+/// <summary>
+/// The root breadcrumb component. Provides cascading state for items.
+/// </summary>
+/// <example>
+/// <code>
+/// &lt;BbBreadcrumbList AutoSeparator&gt;
+///     &lt;BbBreadcrumbItem&gt;
+///         &lt;BbBreadcrumbLink Href="/"&gt;Home&lt;/BbBreadcrumbLink&gt;
+///     &lt;/BbBreadcrumbItem&gt;
+///     &lt;BbBreadcrumbItem&gt;
+///         &lt;BbBreadcrumbPage&gt;Current&lt;/BbBreadcrumbPage&gt;
+///     &lt;/BbBreadcrumbItem&gt;
+/// &lt;/BbBreadcrumbList&gt;
+/// </code>
+/// </example>
+public class BbBreadcrumbList : ComponentBase
+{
+    [Parameter]
+    public RenderFragment? ChildContent { get; set; }
+
+    /// <summary>
+    /// When true, automatically renders separators between breadcrumb items.
+    /// Defaults to false — use &lt;BbBreadcrumbSeparator /&gt; explicitly instead.
+    /// </summary>
+    [Parameter]
+    public bool AutoSeparator { get; set; }
+
+    /// <summary>
+    /// Custom content for auto-rendered separators (only used when AutoSeparator is true).
+    /// Defaults to a chevron-right icon when AutoSeparator is true and no custom content is provided.
+    /// </summary>
+    [Parameter]
+    public RenderFragment? SeparatorContent { get; set; }
+
+    private int _itemCount;
+
+    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    {
+        // Items find their list through this cascading value. An item placed outside any list gets
+        // null and renders no auto separator.
+        __builder.OpenComponent<CascadingValue<BbBreadcrumbList>>(0);
+        __builder.AddAttribute(1, "Value", this);
+        // Not fixed, so items are notified again when the list re-renders and pick up fresh
+        // indexes and AutoSeparator or SeparatorContent changes.
+        __builder.AddAttribute(2, "IsFixed", false);
+        __builder.AddAttribute(3, "ChildContent", (RenderFragment)((__builder2) => {
+            __builder2.AddContent(4, ChildContent);
+        }));
+        __builder.CloseComponent();
+    }
+
+    /// <summary>
+    /// Returns the count before incrementing, so the first item gets 0, the next 1, and so on.
+    /// </summary>
+    internal int RegisterItem() => _itemCount++;
+
+    /// <summary>
+    /// Resets the counter each time the list gets parameters, so the items re-registering below it
+    /// are numbered from 0 again instead of continuing from an earlier pass.
+    /// </summary>
+    protected override void OnParametersSet() => _itemCount = 0;
+}

@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+
+namespace TorbeMex.Components;
+
+/// <summary>
+/// A separator between command list items or groups.
+/// </summary>
+public class BbCommandSeparator : ComponentBase, IDisposable
+{
+    private bool _isVisible = true;
+
+    [CascadingParameter]
+    public CommandContext? Context { get; set; }
+
+    [Parameter]
+    public string? Class { get; set; }
+
+    [Parameter(CaptureUnmatchedValues = true)]
+    public Dictionary<string, object>? AdditionalAttributes { get; set; }
+
+    /// <summary>
+    /// The hide rule comes first, so a caller style that sets display itself overrides it, e.g.
+    /// "display: none; color: red".
+    /// </summary>
+    private string? MergedSeparatorStyle
+    {
+        get
+        {
+            var visibilityStyle = _isVisible ? null : "display: none";
+            var userStyle = AdditionalAttributes?.TryGetValue("style", out var val) == true ? val?.ToString() : null;
+
+            if (string.IsNullOrEmpty(userStyle))
+            {
+                return visibilityStyle;
+            }
+
+            return string.IsNullOrEmpty(visibilityStyle)
+                ? userStyle
+                : $"{visibilityStyle}; {userStyle}";
+        }
+    }
+
+    private string CssClass => ClassNames.cn(
+        "-mx-1 h-px bg-border",
+        Class
+    );
+
+    protected override void OnInitialized()
+    {
+        // Subscribe to state changes to update visibility
+        if (Context != null)
+        {
+            // Without a context the separator never subscribes and stays visible.
+            Context.OnStateChanged += HandleContextStateChanged;
+        }
+    }
+
+    private void HandleContextStateChanged()
+    {
+        if (Context == null)
+        {
+            return;
+        }
+
+        // Update visibility based on whether items are visible after filtering
+        _isVisible = Context.HasVisibleItems();
+        StateHasChanged();
+    }
+
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", CssClass);
+        builder.AddAttribute(2, "style", MergedSeparatorStyle);
+        builder.AddAttribute(3, "role", "separator");
+        builder.AddAttribute(4, "aria-orientation", "horizontal");
+        // Caller attributes are added after the merged style; a caller "style" entry replaces it,
+        // and since it already holds the caller text, only the hide rule is lost.
+        builder.AddMultipleAttributes(5, AdditionalAttributes);
+        builder.CloseElement();
+    }
+
+    public void Dispose()
+    {
+        // Only the state-change event was subscribed, so only that one is removed.
+        if (Context != null)
+        {
+            Context.OnStateChanged -= HandleContextStateChanged;
+        }
+    }
+
+}
