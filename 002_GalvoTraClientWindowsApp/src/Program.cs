@@ -1,0 +1,24 @@
+using GalvoTra.Client.WindowsApp.Components;
+using GalvoTra.Client.WindowsApp.Services;
+using TorbeMex.Components;
+
+// Stands in for the WPF window: hosts the client's pages with Blazor Server on 127.0.0.1.
+var builder = WebApplication.CreateBuilder(args);
+
+builder.Services.AddRazorComponents().AddInteractiveServerComponents();
+builder.Services.AddLocalization();
+builder.Services.AddTorbeMex();
+builder.Services.AddSingleton<AppSettingsStore>();
+
+var app = builder.Build();
+
+app.UseAntiforgery();
+app.MapStaticAssets();
+app.MapRazorComponents<App>().AddInteractiveServerRenderMode();
+
+app.Run();
+
+/// <summary>
+/// The client's start; public so the tests can host it.
+/// </summary>
+public partial class Program;
