@@ -1,0 +1,119 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using TorbeMex.Components;
+
+namespace TorbeMex.Tests;
+
+public class DataComponentsTests : BunitContext
+{
+    public DataComponentsTests()
+    {
+        Services.AddTorbeMex();
+        JSInterop.Mode = JSRuntimeMode.Loose;
+    }
+
+    public record Row(string Name);
+
+    [Fact]
+    public void CommandFiltersBySearchAndEnterRunsTheFocusedItem()
+    {
+        var selected = new List<string>();
+        RenderFragment Item(string value) => b =>
+        {
+            b.OpenComponent<BbCommandItem>(0);
+            b.AddComponentParameter(1, "Value", value);
+            b.AddComponentParameter(2, "OnSelect", EventCallback.Factory.Create(this, () => selected.Add(value)));
+            b.AddComponentParameter(3, "ChildContent", (RenderFragment)(c => c.AddContent(4, value)));
+            b.CloseComponent();
+        };
+        var cut = Render<BbCommand>(p => p.AddChildContent<BbCommandList>(l => l.AddChildContent(b =>
+        {
+            b.AddContent(0, Item("Apple"));
+            b.AddContent(1, Item("Banana"));
+            b.AddContent(2, Item("Blueberry"));
+        })));
+
+        cut.Find("input").Input("b");
+        Assert.Equal(["Banana", "Blueberry"], cut.FindAll("[role=option]").Select(o => o.TextContent));
+
+        var root = cut.Find("div");
+        root.KeyDown("ArrowDown");
+        root.KeyDown("ArrowDown");
+        Assert.Equal("Blueberry", cut.Find("[data-focused=true]").TextContent);
+        root.KeyDown("Enter");
+        Assert.Equal(["Blueberry"], selected);
+    }
+
+    [Fact]
+    public void KeyboardFocusRunsOnFromItemsIntoAVirtualizedGroup()
+    {
+        string? picked = null;
+        var cut = Render<BbCommand>(p => p
+            .Add(c => c.OnValueChange, v => picked = v)
+            .AddChildContent(b =>
+            {
+                b.OpenComponent<BbCommandItem>(0);
+                b.AddComponentParameter(1, "Value", "Apple");
+                b.CloseComponent();
+                b.OpenComponent<BbCommandVirtualizedGroup<string>>(2);
+                b.AddComponentParameter(3, "Items", (IReadOnlyList<string>)["Avocado", "Banana"]);
+                b.AddComponentParameter(4, "ItemValue", (Func<string, string>)(s => s));
+                b.AddComponentParameter(5, "ItemTemplate", (RenderFragment<string>)(s => c => c.AddContent(0, s)));
+                b.CloseComponent();
+            }));
+
+        cut.Find("input").Input("a");
+        var root = cut.Find("div");
+        foreach (var key in new[] { "ArrowDown", "ArrowDown", "ArrowDown", "ArrowDown", "ArrowUp", "Enter" })
+            root.KeyDown(key);
+
+        Assert.Equal("Avocado", picked);
+    }
+
+    [Fact]
+    public void ComboboxItemSelectionSetsTheValueAndShowsItsText()
+    {
+        int? value = null;
+        var cut = Render<BbCombobox<int>>(p => p
+            .Add(c => c.Placeholder, "Pick")
+            .Add(c => c.ValueChanged, v => value = v)
+            .AddChildContent<BbComboboxItem<int>>(i => i.Add(c => c.Value, 2).Add(c => c.Text, "Two")));
+
+        cut.Find("button").Click();
+        cut.Find("[role=option]").Click();
+
+        Assert.Equal(2, value);
+        Assert.Empty(cut.FindAll("[role=option]"));
+        Assert.Equal("Two", cut.Find("button span").TextContent);
+    }
+
+    [Fact]
+    public void DataGridSelectColumnRegistersAndSelectsRows()
+    {
+        IReadOnlyCollection<Row>? selection = null;
+        var cut = Render<BbDataGrid<Row>>(p => p
+            .Add(g => g.Items, [new Row("x"), new Row("y")])
+            .Add(g => g.SelectedItemsChanged, s => selection = s)
+            .AddChildContent<BbDataGridSelectColumn<Row>>());
+
+        Assert.Equal(3, cut.FindAll("[role=checkbox]").Count);
+        cut.FindAll("tbody [role=checkbox]")[1].Click();
+        Assert.Equal([new Row("y")], selection);
+
+        cut.Find("thead [role=checkbox]").Click();
+        Assert.Equal(2, selection!.Count);
+    }
+
+    [Fact]
+    public void DockSplitRendersAPanelPerChildWithHandlesBetween()
+    {
+        DockTabGroupNode Group(string title) => new() { Tabs = [new DockTab(title, title, b => b.AddContent(0, title + " body"))] };
+        var split = new DockSplitNode { Children = [Group("Left"), Group("Middle"), Group("Right")], Sizes = [50] };
+
+        var cut = Render<BbDockNode>(p => p.Add(n => n.Node, split));
+
+        Assert.Equal(2, cut.FindAll("[role=separator]").Count);
+        Assert.Equal(["Left body", "Middle body", "Right body"], cut.FindAll("[role=tabpanel]").Select(t => t.TextContent));
+        Assert.Equal("flex: 50 1 0px", cut.Find("[style^='flex:']").GetAttribute("style"));
+    }
+}
