@@ -7,7 +7,7 @@ namespace GalvoTra.Client.WindowsApp.Json;
 /// Source-generated JSON metadata for the client's local files and the Manager API request bodies.
 /// </summary>
 [JsonSourceGenerationOptions(PropertyNamingPolicy = JsonKnownNamingPolicy.CamelCase, WriteIndented = true)]
-//[JsonSerializable(typeof(UpdatePreferences))]
+[JsonSerializable(typeof(UpdatePreferences))]
 [JsonSerializable(typeof(AppSettingsDto))]
 [JsonSerializable(typeof(CreateRepositoryRequest))]
 [JsonSerializable(typeof(AddExcludesRequest))]
