@@ -126,7 +126,7 @@ public class ComponentTests : BunitContext
     [Theory]
     [InlineData(AlertVariant.Default, null, "bg-background", "text-destructive")]
     [InlineData(AlertVariant.Destructive, null, "text-destructive", "text-foreground")]
-    [InlineData(AlertVariant.Warning, null, "bg-alert-warning", "bg-background")]
+    [InlineData(AlertVariant.Warning, null, "bg-alert-warning-bg", "bg-background")]
     [InlineData(AlertVariant.Success, null, "text-alert-success-foreground", "text-foreground")]
     [InlineData(AlertVariant.Default, "bg-green-50", "bg-green-50", "bg-background")]
     public void AlertIsARoleAlertInItsVariantsColours(AlertVariant variant, string? cssClass, string present, string absent)
