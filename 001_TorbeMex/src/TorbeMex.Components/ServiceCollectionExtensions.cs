@@ -1,6 +1,7 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using TorbeMex.Components.Localization;
+using TorbeMex.Primitives.Services;
 
 namespace TorbeMex.Components;
 
@@ -16,6 +17,8 @@ public static class ServiceCollectionExtensions
     public static IServiceCollection AddTorbeMex(this IServiceCollection services)
     {
         services.TryAddScoped<IBbLocalizer, DefaultBbLocalizer>();
+        services.TryAddScoped<DialogService>();
+        services.TryAddScoped<IFocusManager, FocusManager>();
         return services;
     }
 }
