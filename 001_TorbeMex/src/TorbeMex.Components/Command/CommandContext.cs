@@ -172,7 +172,7 @@ public class CommandContext
             "End" => total - 1,
             _ => -1
         };
-        if (next < 0)
+        if (next < 0 || total == 0)
         {
             return;
         }
