@@ -16,6 +16,8 @@ public static class ServiceCollectionExtensions
     public static IServiceCollection AddTorbeMex(this IServiceCollection services)
     {
         services.TryAddScoped<IBbLocalizer, DefaultBbLocalizer>();
+        services.TryAddScoped<ToastService>();
+        services.TryAddScoped<ThemeService>();
         return services;
     }
 }

@@ -1,0 +1,27 @@
+using Microsoft.Extensions.DependencyInjection;
+using TorbeMex.Components;
+
+namespace TorbeMex.Tests;
+
+public class ThemeTests : BunitContext
+{
+    [Fact]
+    public void DarkModeToggleLoadsTheStoredModeAndFlipsIt()
+    {
+        Services.AddTorbeMex();
+        var module = JSInterop.SetupModule("./_content/TorbeMex.Components/js/theme.js");
+        module.Setup<Dictionary<string, string?>>("load").SetResult(new() { ["dark"] = "dark", ["radius"] = "0.75" });
+        module.SetupVoid("set", "dark", "light").SetVoidResult();
+        var theme = Services.GetRequiredService<ThemeService>();
+
+        var cut = Render<BbDarkModeToggle>();
+        Assert.True(theme.IsDarkMode);
+        Assert.Equal(0.75, theme.Radius);
+        Assert.Equal("Switch to light mode", cut.Find("button").GetAttribute("aria-label"));
+
+        cut.Find("button").Click();
+        Assert.False(theme.IsDarkMode);
+        module.VerifyInvoke("set");
+        Assert.Equal("Switch to dark mode", cut.Find("button").GetAttribute("aria-label"));
+    }
+}

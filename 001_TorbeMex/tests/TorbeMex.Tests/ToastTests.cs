@@ -1,0 +1,26 @@
+using Microsoft.Extensions.DependencyInjection;
+using TorbeMex.Components;
+
+namespace TorbeMex.Tests;
+
+public class ToastTests : BunitContext
+{
+    public ToastTests() => Services.AddTorbeMex();
+
+    [Theory]
+    [InlineData(0, true)]
+    [InlineData(50, false)]
+    public void ToastShownThroughTheServiceAppearsAndIsDismissed(int duration, bool closeByHand)
+    {
+        var cut = Render<BbToastProvider>();
+        var toasts = Services.GetRequiredService<ToastService>();
+
+        cut.InvokeAsync(() => toasts.Show(new ToastData { Title = "Saved", Variant = ToastVariant.Success, Duration = duration }));
+        Assert.Contains("Saved", cut.Find("[role=alert]").TextContent);
+
+        if (closeByHand)
+            cut.Find("[role=alert] button").Click();
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("[role=alert]")));
+        Assert.Empty(toasts.Toasts);
+    }
+}
