@@ -88,6 +88,10 @@ public class BbNavigationMenuContent : ComponentBase, IAsyncDisposable
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
         var isOpen = MenuItem?.IsOpen == true;
+        var wasOpen = _wasOpen;
+        // Recorded even when keyboard navigation is off, so turning it on later does not look like
+        // a fresh open; and before the awaits below, so a render during them is not a fresh open too.
+        _wasOpen = isOpen;
 
         if (IsKeyboardNavigationEnabled)
         {
@@ -110,7 +114,7 @@ public class BbNavigationMenuContent : ComponentBase, IAsyncDisposable
 #pragma warning disable MA0004 // Task.ConfigureAwait not needed in Blazor synchronization context
             // Runs only on a closed-to-open transition so the JS listeners are attached once per
             // opening, after the panel element exists in the DOM.
-            if (isOpen && !_wasOpen && _navModule != null)
+            if (isOpen && !wasOpen && _navModule != null)
             {
                 try
                 {
@@ -135,7 +139,7 @@ public class BbNavigationMenuContent : ComponentBase, IAsyncDisposable
 
 #pragma warning disable MA0004 // Task.ConfigureAwait not needed in Blazor synchronization context
             // Cleanup when closing
-            if (!isOpen && _wasOpen && _keyboardCleanup != null)
+            if (!isOpen && wasOpen && _keyboardCleanup != null)
             {
                 // The JS-side dispose runs before the handle is released, since the handle is no
                 // longer usable afterwards.
@@ -154,10 +158,6 @@ public class BbNavigationMenuContent : ComponentBase, IAsyncDisposable
             }
 #pragma warning restore MA0004
         }
-
-        // Recorded even when keyboard navigation is off, so turning it on later does not look like
-        // a fresh open.
-        _wasOpen = isOpen;
     }
 
     /// <summary>
