@@ -26,9 +26,10 @@ export function setupKeyboardNavigation(el, dotNetRef) {
     return { dispose: () => el.removeEventListener('keydown', onKeyDown) };
 }
 
-// Focuses the panel's first link, or the panel itself when it has none.
+// Focuses the panel's first link, or the panel itself when it has none; a panel no longer in the
+// page (its reference resolves to null) is skipped.
 export function navigateFirst(el) {
-    (items(el)[0] ?? el)?.focus();
+    if (el) (items(el)[0] ?? el).focus();
 }
 
 export function focusElement(elRef) {
