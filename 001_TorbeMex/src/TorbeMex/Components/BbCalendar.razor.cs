@@ -410,7 +410,7 @@ public class BbCalendar : ComponentBase, IAsyncDisposable
             // A change to null leaves the displayed month and the focused day where they were.
             if (Selected.HasValue)
             {
-                _displayDate = Selected.Value;
+                DisplayDate = Selected.Value;
                 _focusedDate = Selected.Value;
             }
         }
