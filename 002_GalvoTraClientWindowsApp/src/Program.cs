@@ -1,5 +1,6 @@
 using GalvoTra.Client.WindowsApp.Components;
 using GalvoTra.Client.WindowsApp.Services;
+using Microsoft.AspNetCore.Localization;
 using TorbeMex.Components;
 
 // Stands in for the WPF window: hosts the client's pages with Blazor Server on 127.0.0.1.
@@ -9,8 +10,21 @@ builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 builder.Services.AddLocalization();
 builder.Services.AddTorbeMex();
 builder.Services.AddSingleton<AppSettingsStore>();
+builder.Services.AddSingleton<CultureService>();
+builder.Services.AddSingleton(new AuthService(new HttpClient { BaseAddress = new Uri(builder.Configuration["SignIn:Address"]!) }));
+builder.Services.AddSingleton(sp => new AppStateService(
+    new HttpClient { BaseAddress = new Uri(builder.Configuration["ManagerApi:BaseAddress"]!) }, sp.GetRequiredService<AuthService>()));
+builder.Services.AddSingleton<SetupService>();
 
 var app = builder.Build();
+
+// Every request (the page load and the circuit's connection) takes the stored culture.
+app.UseRequestLocalization(options =>
+{
+    options.AddSupportedCultures(CultureService.Supported).AddSupportedUICultures(CultureService.Supported).SetDefaultCulture(CultureService.Supported[0]);
+    options.RequestCultureProviders = [new CustomRequestCultureProvider(context =>
+        Task.FromResult<ProviderCultureResult?>(new(context.RequestServices.GetRequiredService<CultureService>().CurrentCulture)))];
+});
 
 app.UseAntiforgery();
 app.MapStaticAssets();

@@ -1,8 +1,3 @@
 // Stand-in for the client's Manager API and its sign-in service, which can't be had here:
 // a small ASP.NET Core server on 127.0.0.1 with the endpoints the client calls.
-var builder = WebApplication.CreateBuilder(args);
-var app = builder.Build();
-
-app.UseStaticFiles();
-
-app.Run();
+ManagerApi.ManagerApiServer.Build(args).Run();

@@ -14,4 +14,8 @@ namespace GalvoTra.Client.WindowsApp.Json;
 [JsonSerializable(typeof(CreateAuthCodeRequest))]
 [JsonSerializable(typeof(ValidateAuthCodeRequest))]
 [JsonSerializable(typeof(CreateBackupCredentialRequest))]
+[JsonSerializable(typeof(RepositoryDto))]
+[JsonSerializable(typeof(List<RepositoryDto>))]
+[JsonSerializable(typeof(AuthCodeDto))]
+[JsonSerializable(typeof(BackupProfile))]
 internal partial class WindowsAppJsonContext : JsonSerializerContext;

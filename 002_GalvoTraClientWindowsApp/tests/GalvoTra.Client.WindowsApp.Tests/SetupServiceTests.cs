@@ -1,0 +1,99 @@
+using System.Text.Json;
+using GalvoTra.Client.WindowsApp.Services;
+using ManagerApi;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Localization;
+
+namespace GalvoTra.Client.WindowsApp.Tests;
+
+/// <summary>The wizard's services against the Manager API stand-in, started in-process on 127.0.0.1.</summary>
+[Collection(LocalAppData.Collection)]
+public sealed class SetupServiceTests(LocalAppData appData) : IAsyncLifetime
+{
+    private readonly WebApplication _server = ManagerApiServer.Build(["--urls=http://127.0.0.1:0", "--SignIn:Email=t@example.com", "--SignIn:UserName=t"]);
+    private readonly AppSettingsStore _settings = new();
+    private ManagerStore Store => _server.Services.GetRequiredService<ManagerStore>();
+
+    public Task InitializeAsync() { appData.Reset(); return _server.StartAsync(); }
+    public async Task DisposeAsync() => await _server.DisposeAsync();
+
+    private (AuthService, AppStateService, SetupService) Services(string? managerApi = null)
+    {
+        var address = new Uri(_server.Urls.First() + "/");
+        var auth = new AuthService(new HttpClient { BaseAddress = new Uri(address, "signin/") });
+        var state = new AppStateService(new HttpClient { BaseAddress = new Uri(managerApi ?? address.ToString()) }, auth);
+        var localizer = new ServiceCollection().AddLogging().AddLocalization().BuildServiceProvider().GetRequiredService<IStringLocalizer<Strings>>();
+        return (auth, state, new SetupService(state, _settings, localizer));
+    }
+
+    private sealed class Messages : List<string>, IProgress<string>
+    {
+        public void Report(string value) => Add(value);
+    }
+
+    [Fact]
+    public async Task WizardConnectsRepositoryWithSnapshotsThroughValidatedCodeAndProvisions()
+    {
+        var (auth, state, setup) = Services();
+        await auth.LoginAsync();
+        await state.StartAsync();
+        var repository = (await setup.ListExistingRepositoriesAsync()).First(r => r.BackupStatus?.SnapshotsCount > 0);
+        var code = await setup.CreateAuthCodeAsync(repository.Id, "backup-password");
+        await setup.ValidateAuthCodeAsync(code.Id, Store.FindAuthCode(code.Id)!.Code);
+
+        var progress = new Messages();
+        await setup.ProvisionProfileAsync(["C:\\"], [], new(RepositoryStrategy.ConnectExisting, repository.Id, code.Id),
+            new TimeSpan(3, 30, 0), TimeSpan.FromHours(6), progress);
+
+        Assert.Equal(3, progress.Count);
+        Assert.Equal(repository.Id, Assert.Single(Store.Credentials).RepositoryId);
+        using var profile = JsonDocument.Parse(File.ReadAllText(Path.Combine(appData.Folder, "backup-profile.json")));
+        Assert.Equal(repository.Id, profile.RootElement.GetProperty("repositoryId").GetGuid());
+        Assert.Equal("03:30:00", profile.RootElement.GetProperty("scheduleTime").GetString());
+        Assert.True(_settings.Load().IsConfigured);
+
+        // A repository created for this computer is then offered for reuse while it is empty.
+        await setup.ProvisionProfileAsync(["C:\\"], [], new(RepositoryStrategy.CreateNew), TimeSpan.Zero, TimeSpan.FromHours(6), progress);
+        Assert.Equal(Store.Credentials[1].RepositoryId, (await setup.FindEmptyRepositoryByMachineNameAsync())?.Id);
+    }
+
+    [Fact]
+    public async Task WrongAuthCodeThrowsWithServerMessage()
+    {
+        var (auth, state, setup) = Services();
+        await auth.LoginAsync();
+        await state.StartAsync();
+        var code = await setup.CreateAuthCodeAsync(Store.Repositories[0].Id, "backup-password");
+
+        var ex = await Assert.ThrowsAsync<HttpRequestException>(() => setup.ValidateAuthCodeAsync(code.Id, "WRONG"));
+        Assert.Equal("The auth code is not correct.", ex.Message);
+    }
+
+    [Fact]
+    public async Task SessionThrowsWhenRefusedOrUnreachable()
+    {
+        var (_, notSignedIn, _) = Services();
+        Assert.Contains("sign in again", (await Assert.ThrowsAsync<HttpRequestException>(notSignedIn.StartAsync)).Message);
+
+        var (auth, unreachable, _) = Services("http://127.0.0.1:1/");
+        await auth.LoginAsync();
+        Assert.Contains("can't be reached", (await Assert.ThrowsAsync<HttpRequestException>(unreachable.StartAsync)).Message);
+    }
+}
+
+[Collection(LocalAppData.Collection)]
+public sealed class CultureServiceTests(LocalAppData appData)
+{
+    [Theory]
+    [InlineData("it", "it")]
+    [InlineData("fr", "en")]
+    [InlineData(null, "en")]
+    public void CultureFallsBackToEnglish(string? stored, string expected)
+    {
+        appData.Reset();
+        var settings = new AppSettingsStore();
+        settings.Update(s => s.Culture = stored);
+        Assert.Equal(expected, new CultureService(settings).CurrentCulture);
+    }
+}
