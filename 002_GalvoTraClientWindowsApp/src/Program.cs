@@ -1,10 +1,12 @@
 using GalvoTra.Client.WindowsApp.Components;
 using GalvoTra.Client.WindowsApp.Services;
 using Microsoft.AspNetCore.Localization;
+using GalvoTra.Client.WindowsClient;
 using TorbeMex.Components;
 
 // Stands in for the WPF window: hosts the client's pages with Blazor Server on 127.0.0.1.
 var builder = WebApplication.CreateBuilder(args);
+GalvoTraClientConstants.AppCastUrl = builder.Configuration["Updates:AppCastUrl"];
 
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 builder.Services.AddLocalization();
@@ -15,8 +17,10 @@ builder.Services.AddSingleton(new AuthService(new HttpClient { BaseAddress = new
 builder.Services.AddSingleton(sp => new AppStateService(
     new HttpClient { BaseAddress = new Uri(builder.Configuration["ManagerApi:BaseAddress"]!) }, sp.GetRequiredService<AuthService>()));
 builder.Services.AddSingleton<SetupService>();
+builder.Services.AddSingleton<UpdateService>();
 
 var app = builder.Build();
+app.Lifetime.ApplicationStarted.Register(() => app.Services.GetRequiredService<UpdateService>().Start());
 
 // Every request (the page load and the circuit's connection) takes the stored culture.
 app.UseRequestLocalization(options =>
