@@ -8,7 +8,7 @@ namespace GalvoTra.Client.WindowsApp.Services;
 /// The setup wizard's client of the Manager API: lists repositories, creates and validates auth
 /// codes, and provisions the backup profile. Its calls carry the session's token.
 /// </summary>
-public sealed class SetupService(AppStateService state, AppSettingsStore settings, IStringLocalizer<Strings> localizer)
+internal sealed class SetupService(AppStateService state, AppSettingsStore settings, IStringLocalizer<Strings> localizer)
 {
     private const string ProfileFileName = "backup-profile.json";
     private static WindowsAppJsonContext Json => WindowsAppJsonContext.Default;

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json;
 using GalvoTra.Client.WindowsApp.Services;
 using ManagerApi;
@@ -43,10 +44,11 @@ public sealed class SetupServiceTests(LocalAppData appData) : IAsyncLifetime
         await setup.ValidateAuthCodeAsync(code.Id, Store.FindAuthCode(code.Id)!.Code);
 
         var progress = new Messages();
+        CultureInfo.CurrentUICulture = new CultureInfo("it");
         await setup.ProvisionProfileAsync(["C:\\"], [], new(RepositoryStrategy.ConnectExisting, repository.Id, code.Id),
             new TimeSpan(3, 30, 0), TimeSpan.FromHours(6), progress);
 
-        Assert.Equal(3, progress.Count);
+        Assert.Equal(["Invio delle esclusioni…", "Richiesta della credenziale di backup…", "Salvataggio del profilo di backup…"], progress);
         Assert.Equal(repository.Id, Assert.Single(Store.Credentials).RepositoryId);
         using var profile = JsonDocument.Parse(File.ReadAllText(Path.Combine(appData.Folder, "backup-profile.json")));
         Assert.Equal(repository.Id, profile.RootElement.GetProperty("repositoryId").GetGuid());
