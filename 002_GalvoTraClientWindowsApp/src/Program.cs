@@ -13,7 +13,7 @@ builder.Services.AddLocalization();
 builder.Services.AddTorbeMex();
 builder.Services.AddSingleton<AppSettingsStore>();
 builder.Services.AddSingleton<CultureService>();
-builder.Services.AddSingleton(new AuthService(new HttpClient { BaseAddress = new Uri(builder.Configuration["SignIn:Address"]!) }));
+builder.Services.AddSingleton(new AuthService(new HttpClient { BaseAddress = new Uri(builder.Configuration["ManagerApi:SignInAddress"]!) }));
 builder.Services.AddSingleton(sp => new AppStateService(
     new HttpClient { BaseAddress = new Uri(builder.Configuration["ManagerApi:BaseAddress"]!) }, sp.GetRequiredService<AuthService>()));
 builder.Services.AddSingleton<SetupService>();

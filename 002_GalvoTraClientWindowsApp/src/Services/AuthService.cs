@@ -3,7 +3,7 @@ using System.Text.Json;
 namespace GalvoTra.Client.WindowsApp.Services;
 
 /// <summary>
-/// Signs the user in with the sign-in service (its address from the "SignIn:Address" setting) and
+/// Signs the user in with the sign-in service (its address from the "ManagerApi:SignInAddress" setting) and
 /// keeps the token it issues for the Manager API session.
 /// </summary>
 public sealed class AuthService(HttpClient http)
