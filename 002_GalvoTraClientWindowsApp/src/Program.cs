@@ -6,6 +6,8 @@ using TorbeMex.Components;
 
 // Stands in for the WPF window: hosts the client's pages with Blazor Server on 127.0.0.1.
 var builder = WebApplication.CreateBuilder(args);
+// Serves the library's and the framework's scripts from the build output, as `dotnet run` starts it.
+builder.WebHost.UseStaticWebAssets();
 GalvoTraClientConstants.AppCastUrl = builder.Configuration["Updates:AppCastUrl"];
 
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
