@@ -19,6 +19,8 @@ public static class ServiceCollectionExtensions
         services.TryAddScoped<IBbLocalizer, DefaultBbLocalizer>();
         services.TryAddScoped<DialogService>();
         services.TryAddScoped<IFocusManager, FocusManager>();
+        services.TryAddScoped<ToastService>();
+        services.TryAddScoped<ThemeService>();
         return services;
     }
 }

@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using TorbeMex.Components;
+using TorbeMex.Primitives.DashboardGrid;
 
 namespace TorbeMex.Tests;
 
@@ -88,6 +89,22 @@ public class DataComponentsTests : BunitContext
     }
 
     [Fact]
+    public async Task DashboardDragEndMovesTheWidget()
+    {
+        WidgetDragEventArgs? drag = null;
+        var cut = Render<TorbeMex.Components.BbDashboardGrid>(p => p
+            .Add(g => g.OnWidgetDragEnd, e => drag = e)
+            .AddChildContent<TorbeMex.Components.BbDashboardWidget>(w => w
+                .Add(x => x.Id, "a").Add(x => x.Column, 1).Add(x => x.Row, 1).Add(x => x.ColumnSpan, 4).Add(x => x.RowSpan, 2)));
+
+        await cut.InvokeAsync(() => cut.Instance.JsOnWidgetDragEnd("a", 5, 3));
+
+        Assert.Equal(new WidgetPosition("a", 5, 3, 4, 2), drag?.NewPosition);
+        Assert.Equal(new WidgetPosition("a", 1, 1, 4, 2), drag?.OldPosition);
+        Assert.Contains("grid-column: 5 / span 4; grid-row: 3 / span 2", cut.Find("[data-widget-id=a]").GetAttribute("style"));
+    }
+
+    [Fact]
     public void DataGridSelectColumnRegistersAndSelectsRows()
     {
         IReadOnlyCollection<Row>? selection = null;
@@ -102,6 +119,18 @@ public class DataComponentsTests : BunitContext
 
         cut.Find("thead [role=checkbox]").Click();
         Assert.Equal(2, selection!.Count);
+    }
+
+    [Fact]
+    public void DataTableToolbarSearchFiltersTheRows()
+    {
+        var cut = Render<BbDataTable<Row>>(p => p
+            .Add(t => t.Items, [new Row("xa"), new Row("yb")])
+            .Add(t => t.Columns, [new() { Id = "name", Header = "Name", Value = r => r.Name }]));
+
+        cut.Find("input").Input("Y");
+
+        Assert.Equal(["yb"], cut.FindAll("tbody td").Select(td => td.TextContent));
     }
 
     [Fact]
