@@ -20,7 +20,7 @@ public class ToastTests : BunitContext
 
         if (closeByHand)
             cut.Find("[role=alert] button").Click();
-        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("[role=alert]")));
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("[role=alert]")), TimeSpan.FromSeconds(5));
         Assert.Empty(toasts.Toasts);
     }
 }

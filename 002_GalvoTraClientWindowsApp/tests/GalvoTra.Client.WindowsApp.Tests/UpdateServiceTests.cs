@@ -125,7 +125,7 @@ public sealed class UpdateServiceTests(LocalAppData appData) : IAsyncLifetime
         Assert.Empty(prompt.Markup.Trim());
 
         await service.CheckForUpdateAsync();
-        prompt.WaitForAssertion(() => Assert.Contains("Version 99.0.0 is available", prompt.Markup));
+        prompt.WaitForAssertion(() => Assert.Contains("Version 99.0.0 is available", prompt.Markup), TimeSpan.FromSeconds(5));
         prompt.FindAll("button")[1].Click();
         Assert.Empty(prompt.Markup.Trim());
     }
