@@ -5,9 +5,11 @@ namespace GalvoTra.Shared.Models;
 /// </summary>
 public sealed class RepositoryDto
 {
+    /// <summary>The repository's id.</summary>
     public Guid Id { get; init; }
+    /// <summary>The name shown to the user, the machine's name for a repository created by setup.</summary>
     public string DisplayName { get; init; } = "";
-    /// <summary>Null when the server has no status for the repository yet.</summary>
+    /// <summary>What it holds; null when the server has no status for the repository yet.</summary>
     public RepositoryBackupStatusDto? BackupStatus { get; init; }
 }
 
@@ -16,6 +18,7 @@ public sealed class RepositoryDto
 /// </summary>
 public sealed class RepositoryBackupStatusDto
 {
+    /// <summary>How many snapshots the repository holds; above zero, an auth code is needed to connect.</summary>
     public int SnapshotsCount { get; init; }
 }
 
@@ -24,5 +27,6 @@ public sealed class RepositoryBackupStatusDto
 /// </summary>
 public sealed class AuthCodeDto
 {
+    /// <summary>The id the code is validated under.</summary>
     public Guid Id { get; init; }
 }

@@ -12,6 +12,9 @@ public sealed class AppSettingsStore
     private readonly string _path;
     private readonly object _lock = new();
 
+    /// <summary>
+    /// Uses settings.json in the GalvoTra folder of the local application data.
+    /// </summary>
     public AppSettingsStore()
     {
         var appData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
