@@ -11,6 +11,7 @@ public sealed class AppSettingsStore
     private const string FileName = "settings.json";
     private readonly string _path;
     private readonly object _lock = new();
+    private AppSettingsDto? _settings;
 
     /// <summary>
     /// Uses settings.json in the GalvoTra folder of the local application data.
@@ -25,22 +26,27 @@ public sealed class AppSettingsStore
     public string Folder => Path.GetDirectoryName(_path)!;
 
     /// <summary>
-    /// Reads the settings; a missing or unreadable file gives the defaults (not configured, no culture).
+    /// The settings, read from the file once (every request reads the culture) and kept as
+    /// <see cref="Update"/> writes them; a missing or unreadable file gives the defaults (not
+    /// configured, no culture).
     /// </summary>
     internal AppSettingsDto Load()
     {
         lock (_lock)
+            return _settings ??= Read();
+    }
+
+    private AppSettingsDto Read()
+    {
+        try
         {
-            try
-            {
-                if (File.Exists(_path))
-                    return JsonSerializer.Deserialize(File.ReadAllText(_path), WindowsAppJsonContext.Default.AppSettingsDto) ?? new AppSettingsDto();
-            }
-            catch (JsonException)
-            {
-            }
-            return new AppSettingsDto();
+            if (File.Exists(_path))
+                return JsonSerializer.Deserialize(File.ReadAllText(_path), WindowsAppJsonContext.Default.AppSettingsDto) ?? new AppSettingsDto();
         }
+        catch (JsonException)
+        {
+        }
+        return new AppSettingsDto();
     }
 
     /// <summary>
