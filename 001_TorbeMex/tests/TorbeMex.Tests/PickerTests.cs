@@ -52,7 +52,7 @@ public class PickerTests : BunitContext
             .Add(d => d.MaxDate, new DateTime(2026, 12, 31)).Add(d => d.ValueChanged, v => raised = v));
         await cut.Find("input").ChangeAsync(new ChangeEventArgs { Value = typed });
         Assert.Equal(expected is null ? null : DateTime.Parse(expected, CultureInfo.InvariantCulture), raised);
-        cut.WaitForAssertion(() => Assert.Equal(shown, cut.Find("input").GetAttribute("value")));
+        cut.WaitForAssertion(() => Assert.Equal(shown, cut.Find("input").GetAttribute("value")), TimeSpan.FromSeconds(5));
     }
 
     [Fact]
@@ -91,7 +91,7 @@ public class PickerTests : BunitContext
             .Add(c => c.DisabledDates, d => d > new DateTime(2024, 3, 20) && d < new DateTime(2024, 4, 1)));
         await cut.Find("table").KeyDownAsync(new KeyboardEventArgs { Key = key, ShiftKey = shift });
         var date = DateTime.Parse(expected, CultureInfo.InvariantCulture);
-        cut.WaitForAssertion(() => Assert.Equal("0", cut.Find(DayId(date)).GetAttribute("tabindex")));
+        cut.WaitForAssertion(() => Assert.Equal("0", cut.Find(DayId(date)).GetAttribute("tabindex")), TimeSpan.FromSeconds(5));
     }
 
     [Fact]

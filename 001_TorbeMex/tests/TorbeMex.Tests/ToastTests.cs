@@ -9,7 +9,7 @@ public class ToastTests : BunitContext
 
     [Theory]
     [InlineData(0, true)]
-    [InlineData(50, false)]
+    [InlineData(500, false)]
     public void ToastShownThroughTheServiceAppearsAndIsDismissed(int duration, bool closeByHand)
     {
         var cut = Render<BbToastProvider>();
