@@ -27,7 +27,7 @@ public class DataComponentsTests : BunitContext
             b.AddComponentParameter(3, "ChildContent", (RenderFragment)(c => c.AddContent(4, value)));
             b.CloseComponent();
         };
-        var cut = Render<BbCommand>(p => p.AddChildContent<BbCommandList>(l => l.AddChildContent(b =>
+        var cut = Render<BbCommand>(p => p.AddChildContent<BbCommandInput>().AddChildContent<BbCommandList>(l => l.AddChildContent(b =>
         {
             b.AddContent(0, Item("Apple"));
             b.AddContent(1, Item("Banana"));
@@ -51,6 +51,7 @@ public class DataComponentsTests : BunitContext
         string? picked = null;
         var cut = Render<BbCommand>(p => p
             .Add(c => c.OnValueChange, v => picked = v)
+            .AddChildContent<BbCommandInput>()
             .AddChildContent(b =>
             {
                 b.OpenComponent<BbCommandItem>(0);
@@ -131,6 +132,42 @@ public class DataComponentsTests : BunitContext
         cut.Find("input").Input("Y");
 
         Assert.Equal(["yb"], cut.FindAll("tbody td").Select(td => td.TextContent));
+    }
+
+    [Fact]
+    public void DataTableToolbarColumnsPopoverHidesAndShowsAColumn()
+    {
+        var cut = Render<BbDataTable<Row>>(p => p
+            .Add(t => t.Items, [new Row("xa")])
+            .Add(t => t.Columns, [new() { Id = "name", Header = "Name" }, new() { Id = "size", Header = "Size" }]));
+
+        cut.Find("button[aria-haspopup=dialog]").Click();
+        cut.FindAll("[role=dialog] [role=checkbox]")[1].Click();
+        Assert.Equal(["Name"], cut.FindAll("th").Select(th => th.TextContent));
+
+        cut.FindAll("[role=dialog] [role=checkbox]")[1].Click();
+        Assert.Equal(["Name", "Size"], cut.FindAll("th").Select(th => th.TextContent));
+    }
+
+    [Fact]
+    public void ProviderGroupFetchesAgainWithTheSearchText()
+    {
+        var searches = new List<string?>();
+        CommandItemsProvider<string> provider = request =>
+        {
+            searches.Add(request.SearchText);
+            return ValueTask.FromResult(new CommandItemsProviderResult<string>(["a"], 1));
+        };
+        var cut = Render<BbCommand>(p => p
+            .AddChildContent<BbCommandInput>()
+            .AddChildContent<BbCommandVirtualizedGroup<string>>(g => g
+                .Add(x => x.ItemsProvider, provider).Add(x => x.EnableLazyLoading, true)
+                .Add(x => x.ItemValue, s => s).Add(x => x.ItemTemplate, s => b => b.AddContent(0, s))));
+
+        cut.Find("input").Input("12");
+
+        cut.WaitForAssertion(() => Assert.Equal("12", searches.LastOrDefault()));
+        Assert.Contains(searches, s => string.IsNullOrEmpty(s));
     }
 
     [Fact]

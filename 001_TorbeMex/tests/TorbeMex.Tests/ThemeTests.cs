@@ -24,4 +24,20 @@ public class ThemeTests : BunitContext
         module.VerifyInvoke("set");
         Assert.Equal("Switch to dark mode", cut.Find("button").GetAttribute("aria-label"));
     }
+
+    [Fact]
+    public void ThemeSwitcherChangesTheColoursRadiusAndMode()
+    {
+        Services.AddTorbeMex();
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        JSInterop.SetupModule("./_content/TorbeMex.Components/js/theme.js").Setup<Dictionary<string, string?>>("load").SetResult([]);
+        var theme = Services.GetRequiredService<ThemeService>();
+
+        var cut = Render<BbThemeSwitcher>();
+        cut.Find("button").Click();
+        foreach (var label in new[] { "Slate", "Blue", "1.0", "Dark" })
+            cut.FindAll("[role=dialog] button").Single(b => b.TextContent.Trim() == label).Click();
+
+        Assert.Equal((BaseColor.Slate, PrimaryColor.Blue, 1.0, true), (theme.BaseColor, theme.PrimaryColor, theme.Radius, theme.IsDarkMode));
+    }
 }

@@ -23,4 +23,19 @@ public class ToastTests : BunitContext
         cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("[role=alert]")), TimeSpan.FromSeconds(5));
         Assert.Empty(toasts.Toasts);
     }
+
+    [Fact]
+    public void ProviderShowsOnlyTheNewestMaxToasts()
+    {
+        var cut = Render<BbToastProvider>(p => p.Add(t => t.MaxToasts, 5));
+        var toasts = Services.GetRequiredService<ToastService>();
+
+        for (var i = 1; i <= 6; i++)
+            cut.InvokeAsync(() => toasts.Show(new ToastData { Title = $"T{i}", Duration = 0 }));
+
+        var shown = cut.FindAll("[role=alert]");
+        Assert.Equal(5, shown.Count);
+        Assert.DoesNotContain(shown, t => t.TextContent.Contains("T1"));
+        Assert.Contains("T6", shown[^1].TextContent);
+    }
 }

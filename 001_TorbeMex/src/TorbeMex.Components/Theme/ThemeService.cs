@@ -23,7 +23,7 @@ public class ThemeService(IJSRuntime js)
     public PrimaryColor PrimaryColor { get; private set; }
 
     /// <summary>Gets the base (gray) colour.</summary>
-    public BaseColor BaseColor { get; private set; }
+    public BaseColor BaseColor { get; private set; } = BaseColor.Neutral;
 
     /// <summary>Gets the corner radius in rem.</summary>
     public double Radius { get; private set; } = 0.5;

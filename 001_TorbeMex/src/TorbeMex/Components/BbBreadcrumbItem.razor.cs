@@ -45,9 +45,13 @@ public class BbBreadcrumbItem : ComponentBase
         if (__list is not null && __list.AutoSeparator && _itemIndex > 0)
         {
             __builder.OpenComponent<BbBreadcrumbSeparator>(0);
-            __builder.AddAttribute(1, "ChildContent", (RenderFragment)((__builder2) => {
-                __builder2.AddContent(2, List.SeparatorContent);
-            }));
+            // Handed on only when set, so the separator falls back to its chevron otherwise.
+            if (__list.SeparatorContent is not null)
+            {
+                __builder.AddAttribute(1, "ChildContent", (RenderFragment)((__builder2) => {
+                    __builder2.AddContent(2, __list.SeparatorContent);
+                }));
+            }
             __builder.CloseComponent();
         }
         // The separator is a sibling of this li, not a child, so both sit directly inside the

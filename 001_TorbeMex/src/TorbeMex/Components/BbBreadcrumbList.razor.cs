@@ -46,9 +46,9 @@ public class BbBreadcrumbList : ComponentBase
         // null and renders no auto separator.
         __builder.OpenComponent<CascadingValue<BbBreadcrumbList>>(0);
         __builder.AddAttribute(1, "Value", this);
-        // Not fixed, so items are notified again when the list re-renders and pick up fresh
-        // indexes and AutoSeparator or SeparatorContent changes.
-        __builder.AddAttribute(2, "IsFixed", false);
+        // Fixed: a change notice would hand the items their parameters a second time and number
+        // them on past the reset. Items pick up fresh indexes as the list renders them again.
+        __builder.AddAttribute(2, "IsFixed", true);
         __builder.AddAttribute(3, "ChildContent", (RenderFragment)((__builder2) => {
             __builder2.AddContent(4, ChildContent);
         }));

@@ -217,11 +217,9 @@ public class BbToastProvider : ComponentBase, IAsyncDisposable
 
     private IEnumerable<ToastData> GetToastsForPosition(ToastPosition? position)
     {
-        if (position.HasValue)
-            return ToastService.Toasts.Where(t => t.Position == position);
         // Toasts without their own position go to the main container; each distinct custom
-        // position gets its own container below.
-        return ToastService.Toasts.Where(t => t.Position == null);
+        // position gets its own container below. Each container shows its newest MaxToasts.
+        return ToastService.Toasts.Where(t => t.Position == position).TakeLast(MaxToasts);
     }
 
     private string GetContainerCssClass(ToastPosition position)
