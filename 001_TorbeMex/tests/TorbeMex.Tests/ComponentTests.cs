@@ -1,5 +1,8 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.RenderTree;
 using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using TorbeMex.Components;
 using TorbeMex.Primitives;
 
@@ -41,6 +44,56 @@ public class ComponentTests : BunitContext
         var cut = Render<BbInput>(p => p.Add(i => i.ValueChanged, v => raised = v));
         cut.Find("input").Input("D:\\Pro");
         Assert.Equal("D:\\Pro", raised);
+    }
+
+    [Fact]
+    public async Task InputSendsTheBrowserNoValueBackWhileTyping()
+    {
+        // A value sent back after a key overwrites whatever was typed while it travelled.
+        var renderer = new BrowserRenderer();
+        var id = await renderer.RenderAsync(new BbInput());
+        var oninput = renderer.HandlerId(id, "oninput");
+        await renderer.Dispatcher.InvokeAsync(() => renderer.DispatchEventAsync(oninput,
+            new EventFieldInfo { ComponentId = id, FieldValue = "Al" }, new ChangeEventArgs { Value = "Al" }));
+        Assert.Empty(renderer.SentValues);
+    }
+
+    /// <summary>Renders as the browser would be sent it, keeping each value attribute a render batch sets.</summary>
+    private sealed class BrowserRenderer() : Renderer(new ServiceCollection().BuildServiceProvider(), NullLoggerFactory.Instance)
+    {
+        public List<object?> SentValues { get; } = [];
+
+        public override Dispatcher Dispatcher { get; } = Dispatcher.CreateDefault();
+
+        public async Task<int> RenderAsync(IComponent component)
+        {
+            var id = AssignRootComponentId(component);
+            await Dispatcher.InvokeAsync(() => RenderRootComponentAsync(id));
+            return id;
+        }
+
+        public ulong HandlerId(int componentId, string name)
+        {
+            var frames = GetCurrentRenderTreeFrames(componentId);
+            return frames.Array.Take(frames.Count).First(f => f.FrameType == RenderTreeFrameType.Attribute && f.AttributeName == name).AttributeEventHandlerId;
+        }
+
+        protected override void HandleException(Exception exception) => throw exception;
+
+        protected override Task UpdateDisplayAsync(in RenderBatch batch)
+        {
+            for (var i = 0; i < batch.UpdatedComponents.Count; i++)
+            {
+                var edits = batch.UpdatedComponents.Array[i].Edits;
+                for (var j = 0; j < edits.Count; j++)
+                {
+                    var frame = batch.ReferenceFrames.Array[edits[j].ReferenceFrameIndex];
+                    if (edits[j].Type == RenderTreeEditType.SetAttribute && frame.AttributeName == "value")
+                        SentValues.Add(frame.AttributeValue);
+                }
+            }
+            return Task.CompletedTask;
+        }
     }
 
     [Fact]

@@ -106,6 +106,47 @@ public class DataComponentsTests : BunitContext
     }
 
     [Fact]
+    public void DashboardEmptyStateLeavesOnceTheFirstWidgetRegisters()
+    {
+        var cut = Render<TorbeMex.Components.BbDashboardGrid>();
+        Assert.Contains("No widgets", cut.Markup);
+
+        cut.Render(p => p.AddChildContent<TorbeMex.Components.BbDashboardWidget>(w => w.Add(x => x.Id, "a")));
+
+        Assert.DoesNotContain("No widgets", cut.Markup);
+    }
+
+    [Fact]
+    public async Task DashboardScriptKeepsStaticWidgetsWhereTheyAre()
+    {
+        // The grid script on a stand-in page: 12 columns 100 px apart, rows 48 px apart. "m" is
+        // dragged from column 7 onto the static "s" at (1, 1); the static "t" has free rows above it.
+        var script = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src/TorbeMex.Components/wwwroot/js/dashboard-grid.js"));
+        var page = $$"""
+            const listeners = {}, calls = [];
+            const grid = { clientWidth: 1188, clientLeft: 0, clientTop: 0, addEventListener: (t, f) => listeners[t] = f,
+                getBoundingClientRect: () => ({ left: 0, top: 0 }), querySelectorAll: () => widgets };
+            const widget = (id, col, row, isStatic) => { const w = { style: {}, dataset: { widgetId: id, col, row, colSpan: 4, rowSpan: 4,
+                draggable: String(!isStatic), static: String(isStatic) } }; w.closest = s => s === "[data-dashboard-id]" ? grid : s === "[data-dashboard-widget]" ? w : null; return w; };
+            const widgets = [widget("s", 1, 1, true), widget("m", 7, 1, false), widget("t", 5, 9, true)];
+            Object.assign(globalThis, { document: { querySelector: () => grid }, ResizeObserver: class { observe() { } },
+                window: { addEventListener: (t, f) => listeners[t] = f, removeEventListener() { } }, getComputedStyle: () => ({ paddingLeft: "0", paddingTop: "0", paddingRight: "0" }) });
+            const m = await import("{{new Uri(script).AbsoluteUri}}");
+            m.initializeDashboardGrid({ invokeMethodAsync: (...call) => (calls.push(call), Promise.resolve()) }, "g",
+                { columns: 12, gap: 8, rowHeight: 40, allowDrag: true, compact: true, _smallBreakpoint: 0, _mediumBreakpoint: 0 });
+            listeners.pointerdown({ target: widgets[1], button: 0, clientX: 610, clientY: 10, preventDefault() { } });
+            listeners.pointermove({ clientX: 10, clientY: 10 });
+            await listeners.pointerup();
+            console.log(JSON.stringify(calls.slice(1)));
+            """;
+        using var node = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("node", ["--input-type=module", "-e", page]) { RedirectStandardOutput = true })!;
+        var output = await node.StandardOutput.ReadToEndAsync();
+        await node.WaitForExitAsync();
+
+        Assert.Equal("""[["JsOnCompactComplete",[{"widgetId":"s","col":1,"row":1,"colSpan":4,"rowSpan":4},{"widgetId":"t","col":5,"row":9,"colSpan":4,"rowSpan":4},{"widgetId":"m","col":7,"row":1,"colSpan":4,"rowSpan":4}]],["JsOnWidgetDragEnd","m",1,5]]""", output.Trim());
+    }
+
+    [Fact]
     public void DataGridSelectColumnRegistersAndSelectsRows()
     {
         IReadOnlyCollection<Row>? selection = null;

@@ -121,6 +121,17 @@ public class PickerTests : BunitContext
         Assert.Equal("02:05 PM", cut.Find("button span").TextContent);
     }
 
+    [Fact]
+    public void BlankTwelveHourPickerStartsAt12Am()
+    {
+        TimeSpan? raised = null;
+        var cut = Render<BbTimePicker>(p => p.Add(t => t.ValueChanged, v => raised = v));
+        cut.Find("button").Click();
+        Assert.Contains("bg-primary", cut.FindAll("[role=dialog] button")[4].ClassName);
+        Press(cut, 2);
+        Assert.Equal(new TimeSpan(0, 1, 0), raised);
+    }
+
     [Theory]
     [InlineData("16:30", 0, "17:00")]
     [InlineData("09:30", 1, "09:00")]
@@ -150,7 +161,6 @@ public class PickerTests : BunitContext
     [Theory]
     [InlineData("#FF0000", 0, 1, 1, "#FF0000")]
     [InlineData("#123456", 210, 0.791, 0.337, "#123456")]
-    [InlineData("#abc", 210, 0.167, 0.8, "#AABBCC")]
     [InlineData("#11223380", 210, 0.667, 0.2, "#112233")]
     public void ColorUtilsConvertsHexThroughHsvAndBack(string hex, double h, double s, double v, string back)
     {
@@ -163,7 +173,8 @@ public class PickerTests : BunitContext
     }
 
     [Theory]
-    [InlineData("#1234", true)]
+    [InlineData("#11223380", true)]
+    [InlineData("#1a2", false)]
     [InlineData("123456", false)]
     [InlineData("#12345", false)]
     [InlineData("#GG0000", false)]

@@ -22,12 +22,12 @@ public enum ColorFormat
 /// </summary>
 public static partial class ColorUtils
 {
-    [GeneratedRegex("^#([0-9a-fA-F]{3,4}|[0-9a-fA-F]{6}|[0-9a-fA-F]{8})$")]
+    [GeneratedRegex("^#([0-9a-fA-F]{6}|[0-9a-fA-F]{8})$")]
     private static partial Regex HexPattern();
 
     /// <summary>
-    /// Whether the text is a hex colour: '#' and 3, 4, 6 or 8 hex digits (the last of each pair
-    /// the alpha).
+    /// Whether the text is a hex colour as <see cref="ColorFormat.Hex"/> writes it: '#' and 6 hex
+    /// digits, or 8 with the alpha last.
     /// </summary>
     public static bool IsValidHex(string hex) => hex is not null && HexPattern().IsMatch(hex);
 
@@ -37,8 +37,6 @@ public static partial class ColorUtils
     public static (int r, int g, int b, int? a) ParseHex(string hex)
     {
         var digits = hex[1..];
-        if (digits.Length <= 4)
-            digits = string.Concat(digits.Select(d => $"{d}{d}"));
         int Channel(int i) => Convert.ToInt32(digits.Substring(i * 2, 2), 16);
         return (Channel(0), Channel(1), Channel(2), digits.Length == 8 ? Channel(3) : null);
     }

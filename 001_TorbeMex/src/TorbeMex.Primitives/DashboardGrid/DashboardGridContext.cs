@@ -59,7 +59,7 @@ public class DashboardGridContext
         Notify();
     }
 
-    /// <summary>Adds a widget at its declared place to each layout that does not place it yet (a kept or restored layout wins).</summary>
+    /// <summary>Adds a widget at its declared place to each layout that does not place it yet (a kept or restored layout wins), and notifies.</summary>
     internal void RegisterWidget(WidgetPosition position)
     {
         State.GetActiveLayout();
@@ -67,6 +67,7 @@ public class DashboardGridContext
         {
             layout.Set(position);
         }
+        Notify();
     }
 
     /// <summary>Removes a widget from every layout and notifies.</summary>

@@ -34,6 +34,10 @@ public class BbDialogProvider : ComponentBase, IAsyncDisposable
     /// </summary>
     private readonly Dictionary<string, ElementReference> contentRefs = new();
     /// <summary>
+    /// Dialog elements rendered for the first time, still to be moved to the end of the body.
+    /// </summary>
+    private readonly List<ElementReference> newDialogs = new();
+    /// <summary>
     /// Identifies this provider to the shared escape-key script, so several providers can register
     /// and unregister separately.
     /// </summary>
@@ -61,6 +65,7 @@ public class BbDialogProvider : ComponentBase, IAsyncDisposable
             // Keying by dialog id keeps each dialog's element and child component state when
             // dialogs below it are removed from the list.
             builder.SetKey(dialog.Id);
+            builder.AddElementReferenceCapture(4, newDialogs.Add);
 
             builder.OpenElement(1, "div");
             builder.AddAttribute(2, "class", "animate-in fade-in-0 fixed inset-0 z-50 bg-black/80");
@@ -125,6 +130,8 @@ public class BbDialogProvider : ComponentBase, IAsyncDisposable
     /// <inheritdoc />
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
+        await MoveNewDialogsToBodyEndAsync();
+
         // The first render with any dialog sets up scroll lock, escape handling and the focus trap
         // once; later renders only move the trap.
         if (DialogService.Dialogs.Count > 0 && !isInitialized)
@@ -138,7 +145,7 @@ public class BbDialogProvider : ComponentBase, IAsyncDisposable
 
             try
             {
-                portalModule = await JSRuntime.InvokeAsync<IJSObjectReference>(
+                portalModule ??= await JSRuntime.InvokeAsync<IJSObjectReference>(
                     "import", "./_content/TorbeMex.Primitives/js/primitives/portal.js");
                 scrollLockCleanup = await portalModule.InvokeAsync<IJSObjectReference>("lockBodyScroll");
             }
@@ -179,6 +186,30 @@ public class BbDialogProvider : ComponentBase, IAsyncDisposable
         if (DialogService.Dialogs.Count == 0 && isInitialized)
         {
             await CleanupJsAsync();
+        }
+    }
+
+    /// <summary>
+    /// Moves each newly opened dialog to the end of the body, as the portal does with declarative
+    /// dialogs, so the newest dialog of either kind is drawn on top and takes the mouse. It is moved
+    /// before the focus trap focuses it, since moving a focused element loses the focus.
+    /// </summary>
+    private async Task MoveNewDialogsToBodyEndAsync()
+    {
+        var moving = newDialogs.ToArray();
+        newDialogs.Clear();
+        try
+        {
+            foreach (var dialog in moving)
+            {
+                portalModule ??= await JSRuntime.InvokeAsync<IJSObjectReference>(
+                    "import", "./_content/TorbeMex.Primitives/js/primitives/portal.js");
+                await portalModule.InvokeVoidAsync("portal", dialog, null);
+            }
+        }
+        catch (Exception ex) when (ex is JSDisconnectedException or TaskCanceledException or ObjectDisposedException or InvalidOperationException)
+        {
+            // Best effort
         }
     }
 

@@ -189,7 +189,7 @@ public class BbTimePicker : ComponentBase
         }
         else
         {
-            _internalHour = Format == TimeFormat.Hour24 ? 0 : 12;
+            _internalHour = 0;
             _internalMinute = 0;
             _internalSecond = 0;
             _isAm = true;
@@ -361,7 +361,7 @@ public class BbTimePicker : ComponentBase
     private async Task Clear()
     {
         Value = null;
-        _internalHour = Format == TimeFormat.Hour24 ? 0 : 12;
+        _internalHour = 0;
         _internalMinute = 0;
         _internalSecond = 0;
         _isAm = true;

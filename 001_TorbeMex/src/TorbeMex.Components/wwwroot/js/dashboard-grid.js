@@ -61,7 +61,7 @@ const clamp = (v, lo, hi) => Math.min(Math.max(v, lo), hi);
 
 function read(w) {
     const d = w.dataset;
-    return { id: d.widgetId, col: +d.col, row: +d.row, colSpan: +d.colSpan, rowSpan: +d.rowSpan };
+    return { id: d.widgetId, col: +d.col, row: +d.row, colSpan: +d.colSpan, rowSpan: +d.rowSpan, static: d.static === "true" };
 }
 
 function widgetElements(grid) {
@@ -88,19 +88,20 @@ function cellAt(grid, x, y) {
 
 const overlaps = (a, b) => a.col < b.col + b.colSpan && b.col < a.col + a.colSpan && a.row < b.row + b.rowSpan && b.row < a.row + a.rowSpan;
 
-// Places every widget: the moved one keeps its place and the others, top to bottom, are pushed
-// down past what they overlap; with compaction on, all then float up as far as they can.
+// Places every widget: static widgets keep their places, the moved one keeps its place unless a
+// static one is there, and the others, top to bottom, are pushed down past what they overlap;
+// with compaction on, all but the static ones then float up as far as they can.
 function settle(grid, moved) {
     const cols = columns(grid);
     const fit = p => { const colSpan = Math.min(p.colSpan, cols); return { ...p, colSpan, col: clamp(p.col, 1, cols - colSpan + 1) }; };
     const all = widgetElements(grid).map(read).map(p => fit(p.id === moved?.id ? moved : p));
     const byPlace = (a, b) => a.row - b.row || a.col - b.col;
-    const stack = (list, up) => list.reduce((placed, p) => {
+    const stack = (list, up) => list.filter(p => !p.static).reduce((placed, p) => {
         let row = Math.max(1, p.row);
         while (up && row > 1 && !placed.some(o => overlaps(o, { ...p, row: row - 1 }))) row--;
         while (placed.some(o => overlaps(o, { ...p, row }))) row++;
         return [...placed, { ...p, row }];
-    }, []);
+    }, list.filter(p => p.static));
     const placed = stack([...all.filter(p => p.id === moved?.id), ...all.filter(p => p.id !== moved?.id).sort(byPlace)], false);
     return grid.options.compact ? stack(placed.sort(byPlace), true) : placed;
 }

@@ -7,7 +7,8 @@ function place(p) {
     if (!trigger || !content.isConnected) return;
     const t = trigger.getBoundingClientRect();
     if (o.matchTriggerWidth) content.style.width = `${t.width}px`;
-    const c = content.getBoundingClientRect();
+    // The layout size, not the box the entry animation is scaling.
+    const c = { width: content.offsetWidth, height: content.offsetHeight };
     const vw = document.documentElement.clientWidth, vh = document.documentElement.clientHeight;
     const vertical = o.side === 'top' || o.side === 'bottom';
     const room = { top: t.top, bottom: vh - t.bottom, left: t.left, right: vw - t.right };
