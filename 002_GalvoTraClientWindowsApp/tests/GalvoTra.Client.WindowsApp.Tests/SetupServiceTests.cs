@@ -1,10 +1,13 @@
 using System.Globalization;
 using System.Text.Json;
+using GalvoTra.Client.WindowsApp.Pages.Setup;
 using GalvoTra.Client.WindowsApp.Services;
+using GalvoTra.Shared.Models;
 using ManagerApi;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
+using TorbeMex.Components;
 
 namespace GalvoTra.Client.WindowsApp.Tests;
 
@@ -15,15 +18,16 @@ public sealed class SetupServiceTests(LocalAppData appData) : IAsyncLifetime
     private readonly WebApplication _server = ManagerApiServer.Build(["--urls=http://127.0.0.1:0", "--SignIn:Email=t@example.com", "--SignIn:UserName=t"]);
     private readonly AppSettingsStore _settings = new();
     private ManagerStore Store => _server.Services.GetRequiredService<ManagerStore>();
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
     public Task InitializeAsync() { appData.Reset(); return _server.StartAsync(); }
     public async Task DisposeAsync() => await _server.DisposeAsync();
 
-    private (AuthService, AppStateService, SetupService) Services(string? managerApi = null)
+    private (AuthService, AppStateService, SetupService) Services(string? managerApi = null, HttpMessageHandler? handler = null)
     {
         var address = new Uri(_server.Urls.First() + "/");
         var auth = new AuthService(new HttpClient { BaseAddress = new Uri(address, "signin/") });
-        var state = new AppStateService(new HttpClient { BaseAddress = new Uri(managerApi ?? address.ToString()) }, auth);
+        var state = new AppStateService(new HttpClient(handler ?? new HttpClientHandler()) { BaseAddress = new Uri(managerApi ?? address.ToString()) }, auth);
         var localizer = new ServiceCollection().AddLogging().AddLocalization().BuildServiceProvider().GetRequiredService<IStringLocalizer<Strings>>();
         return (auth, state, new SetupService(state, _settings, localizer));
     }
@@ -31,6 +35,26 @@ public sealed class SetupServiceTests(LocalAppData appData) : IAsyncLifetime
     private sealed class Messages : List<string>, IProgress<string>
     {
         public void Report(string value) => Add(value);
+    }
+
+    /// <summary>Holds each auth-code call until the test lets it pass, and notes the id of the last code created.</summary>
+    private sealed class AuthCodeGate() : DelegatingHandler(new HttpClientHandler())
+    {
+        public SemaphoreSlim Pass { get; } = new(0);
+        public Guid LastCodeId { get; private set; }
+
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            var path = request.RequestUri!.AbsolutePath;
+            if (path.Contains("/auth-codes")) await Pass.WaitAsync(cancellationToken);
+            var response = await base.SendAsync(request, cancellationToken);
+            if (path.EndsWith("/auth-codes"))
+            {
+                await response.Content.LoadIntoBufferAsync(cancellationToken);
+                LastCodeId = JsonSerializer.Deserialize<AuthCodeDto>(await response.Content.ReadAsByteArrayAsync(cancellationToken), JsonSerializerOptions.Web)!.Id;
+            }
+            return response;
+        }
     }
 
     [Fact]
@@ -58,6 +82,43 @@ public sealed class SetupServiceTests(LocalAppData appData) : IAsyncLifetime
         // A repository created for this computer is then offered for reuse while it is empty.
         await setup.ProvisionProfileAsync(["C:\\"], [], new(RepositoryStrategy.CreateNew), TimeSpan.Zero, TimeSpan.FromHours(6), progress);
         Assert.Equal(Store.Credentials[1].RepositoryId, (await setup.FindEmptyRepositoryByMachineNameAsync())?.Id);
+    }
+
+    [Fact]
+    public async Task StepThreeTakesAuthCodeRepliesOnlyForTheRepositoryStillPicked()
+    {
+        var gate = new AuthCodeGate();
+        var (auth, state, setup) = Services(handler: gate);
+        await auth.LoginAsync();
+        await state.StartAsync();
+        using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddLocalization().AddTorbeMex().AddSingleton(setup);
+        var cut = ctx.Render<SetupStep3>();
+        cut.WaitForElement("#repo-connect-existing", Wait).Change(true);
+        Task Pick(string name) => cut.InvokeAsync(() => cut.FindComponent<BbSelect<Guid>>().Instance.ValueChanged.InvokeAsync(Store.Repositories.Single(r => r.DisplayName == name).Id));
+        AngleSharp.Dom.IElement? Button(string text) => cut.FindAll("button").SingleOrDefault(b => b.TextContent.Contains(text));
+
+        // A code asked for OFFICE-PC that arrives once HOME-NAS is picked is dropped.
+        Button("Request code")!.Click();
+        await Pick("HOME-NAS");
+        gate.Pass.Release();
+        cut.WaitForAssertion(() => Assert.False(Button("Request code")!.HasAttribute("disabled")), Wait);
+        Assert.Null(Button("Confirm code"));
+
+        // A confirmation that arrives after HOME-NAS was left and picked again does not count.
+        gate.Pass.Release();
+        Button("Request code")!.Click();
+        cut.WaitForAssertion(() => Assert.NotNull(Button("Confirm code")), Wait);
+        cut.Find("input.uppercase").Input(Store.FindAuthCode(gate.LastCodeId)!.Code);
+        Button("Confirm code")!.Click();
+        await Pick("OLD-LAPTOP");
+        await Pick("HOME-NAS");
+        var renders = cut.RenderCount;
+        gate.Pass.Release();
+        cut.WaitForState(() => cut.RenderCount > renders, Wait);
+        Assert.True(Store.FindAuthCode(gate.LastCodeId)!.Validated);
+        Assert.True(Button("Continue")!.HasAttribute("disabled"));
     }
 
     [Fact]

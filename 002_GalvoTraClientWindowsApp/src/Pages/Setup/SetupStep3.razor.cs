@@ -401,7 +401,11 @@ public class SetupStep3 : ComponentBase
         _requestingCode = true;
         try
         {
-            var dto = await Setup.CreateAuthCodeAsync(_selectedRepositoryId, "backup-password");
+            var repositoryId = _selectedRepositoryId;
+            var dto = await Setup.CreateAuthCodeAsync(repositoryId, "backup-password");
+            // A code that arrives after another repository was picked belongs to that earlier
+            // request and is dropped.
+            if (repositoryId != _selectedRepositoryId) return;
             _authCodeId = dto.Id;
             // A freshly requested code invalidates any earlier validation, so the user must
             // validate again against the new code id.
@@ -428,8 +432,11 @@ public class SetupStep3 : ComponentBase
         {
             // Surrounding whitespace is trimmed before sending. Case is left as typed, and the
             // uppercase class only changes display.
-            await Setup.ValidateAuthCodeAsync(_authCodeId.Value, _authCode.Trim());
-            _authCodeValidated = true;
+            var authCodeId = _authCodeId.Value;
+            await Setup.ValidateAuthCodeAsync(authCodeId, _authCode.Trim());
+            // Counts only while that code is still the current one: a change of repository or
+            // strategy meanwhile, or a new code, dropped it.
+            _authCodeValidated = authCodeId == _authCodeId;
         }
         catch (Exception ex)
         {
