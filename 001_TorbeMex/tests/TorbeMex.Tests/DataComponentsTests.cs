@@ -106,6 +106,50 @@ public class DataComponentsTests : BunitContext
     }
 
     [Fact]
+    public void DashboardAskedForNoNewCompactionAfterOneCompletesWhileAnAsyncStateHandlerRuns()
+    {
+        var saves = 0;
+        var module = JSInterop.SetupModule("./_content/TorbeMex.Components/js/dashboard-grid.js");
+        var cut = Render<TorbeMex.Components.BbDashboardGrid>(p => p
+            .Add(g => g.State, new DashboardGridState())
+            .Add(g => g.StateChanged, async _ => { await Task.Yield(); saves++; })
+            .AddChildContent<TorbeMex.Components.BbDashboardWidget>(w => w.Add(x => x.Id, "a")));
+        // The widget's registration asks for one compaction.
+        cut.WaitForAssertion(() => Assert.Single(module.Invocations["requestCompact"]), TimeSpan.FromSeconds(5));
+        var renders = cut.RenderCount;
+
+        cut.InvokeAsync(() => cut.Instance.JsOnCompactComplete([new() { WidgetId = "a", Col = 1, Row = 1, ColSpan = 1, RowSpan = 1 }]));
+        cut.WaitForState(() => saves == 2 && cut.RenderCount > renders, TimeSpan.FromSeconds(5));
+
+        Assert.Single(module.Invocations["requestCompact"]);
+    }
+
+    [Fact]
+    public void DashboardMinWidthWidensTheGridInsideItsScrollWrapper()
+    {
+        var cut = Render<TorbeMex.Components.BbDashboardGrid>(p => p.Add(g => g.MinWidth, 1200));
+
+        Assert.DoesNotContain("min-width", cut.Find("div").GetAttribute("style"));
+        Assert.Contains("min-width: 1200px", cut.Find("[data-dashboard-id]").GetAttribute("style"));
+    }
+
+    [Fact]
+    public async Task CommandListAsksForOneMorePageAtATime()
+    {
+        var load = new TaskCompletionSource();
+        var loads = 0;
+        JSInterop.SetupModule("./_content/TorbeMex.Primitives/js/primitives/element-utils.js").Setup<bool>("isNearBottom", _ => true).SetResult(true);
+        var cut = Render<BbCommandList>(p => p.Add(l => l.OnLoadMore, () => { loads++; return load.Task; }));
+
+        cut.Find("[role=listbox]").Scroll();
+        cut.Find("[role=listbox]").Scroll();
+        Assert.Equal(1, loads);
+        await cut.InvokeAsync(load.SetResult);
+        cut.Find("[role=listbox]").Scroll();
+        Assert.Equal(2, loads);
+    }
+
+    [Fact]
     public void DashboardEmptyStateLeavesOnceTheFirstWidgetRegisters()
     {
         var cut = Render<TorbeMex.Components.BbDashboardGrid>();

@@ -95,6 +95,28 @@ public class PickerTests : BunitContext
     }
 
     [Fact]
+    public void DisabledDatePickerButtonIsDisabledAndAnInvalidInputShowsItsBorder()
+    {
+        var picker = Render<BbDatePicker>(p => p.Add(d => d.Disabled, true));
+        Assert.True(picker.Find("button").HasAttribute("disabled"));
+
+        var input = Render<BbDatePickerInput>(p => p.Add(d => d.IsInvalid, true));
+        Assert.Contains("border-destructive", input.Find("div").ClassList);
+    }
+
+    [Fact]
+    public void CalendarKeepsTheBrowserDefaultOfTheKeysItDoesNotHandle()
+    {
+        var module = JSInterop.SetupModule("./_content/TorbeMex.Primitives/js/primitives/element-utils.js");
+        var cut = Render<BbCalendar>(p => p.Add(c => c.Selected, March15));
+
+        Assert.DoesNotContain("preventdefault", cut.Find("table").OuterHtml, StringComparison.OrdinalIgnoreCase);
+        var keys = (string[])module.Invocations["preventKeys"].Single().Arguments[1]!;
+        Assert.Contains("ArrowDown", keys);
+        Assert.DoesNotContain("Tab", keys);
+    }
+
+    [Fact]
     public void CalendarShowsTheMonthOfASelectedDateSetByItsParent()
     {
         var cut = Render<BbCalendar>(p => p.Add(c => c.Selected, March15));

@@ -36,6 +36,10 @@ public class BbBreadcrumbItem : ComponentBase
     /// that case.
     /// </summary>
     private int _itemIndex;
+    /// <summary>
+    /// The list's pass the index was taken in; -1 before the first.
+    /// </summary>
+    private int _pass = -1;
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
@@ -64,14 +68,15 @@ public class BbBreadcrumbItem : ComponentBase
     }
 
     /// <summary>
-    /// The index is taken on each parameter set, so it follows the order in which items receive
-    /// parameters after the list resets its counter.
+    /// The index is taken once per pass of the list, so it follows the order in which items receive
+    /// parameters after the list resets its counter, and a render of the item alone keeps it.
     /// </summary>
     protected override void OnParametersSet()
     {
         var list = List;
-        if (list?.AutoSeparator == true)
+        if (list?.AutoSeparator == true && _pass != list.Pass)
         {
+            _pass = list.Pass;
             _itemIndex = List.RegisterItem();
         }
     }

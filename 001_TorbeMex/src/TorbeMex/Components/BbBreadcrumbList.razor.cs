@@ -61,8 +61,18 @@ public class BbBreadcrumbList : ComponentBase
     internal int RegisterItem() => _itemCount++;
 
     /// <summary>
+    /// Counts the list's parameter sets, so an item can tell a new numbering pass from a render
+    /// of its own.
+    /// </summary>
+    internal int Pass { get; private set; }
+
+    /// <summary>
     /// Resets the counter each time the list gets parameters, so the items re-registering below it
     /// are numbered from 0 again instead of continuing from an earlier pass.
     /// </summary>
-    protected override void OnParametersSet() => _itemCount = 0;
+    protected override void OnParametersSet()
+    {
+        _itemCount = 0;
+        Pass++;
+    }
 }

@@ -16,6 +16,7 @@ public class BbCalendar : ComponentBase, IAsyncDisposable
     private DateTime _displayDate;
     private DateTime? _previousSelected;
     private IJSObjectReference? _elementUtilsModule;
+    private ElementReference _gridRef;
     private System.Globalization.CultureInfo _resolvedCulture =
         System.Globalization.CultureInfo.CurrentCulture;
 
@@ -276,9 +277,9 @@ public class BbCalendar : ComponentBase, IAsyncDisposable
         builder.AddAttribute(76, "class", "w-full border-collapse space-y-1");
         builder.AddAttribute(77, "role", "grid");
         builder.AddAttribute(78, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleKeyDown));
-        // Default is prevented for every keydown on the grid, not only for the keys HandleKeyDown
-        // acts on.
-        builder.AddEventPreventDefaultAttribute(79, "onkeydown", ShouldPreventKeyDefault);
+        // The keys HandleKeyDown acts on lose their browser default through the script set up after
+        // the first render; the others, such as Tab, keep theirs.
+        builder.AddElementReferenceCapture(79, element => _gridRef = element);
 
         builder.OpenElement(80, "thead");
         builder.OpenElement(81, "tr");
@@ -375,6 +376,7 @@ public class BbCalendar : ComponentBase, IAsyncDisposable
     private DayOfWeek _cachedFirstDayOfWeek;
     private bool _cachedShowOutsideDays;
     private string[]? _cachedDayNames;
+    private string[]? _cachedCustomDayNames;
     private List<List<DateTime?>>? _cachedWeeks;
 
     /// <summary>
@@ -443,6 +445,13 @@ public class BbCalendar : ComponentBase, IAsyncDisposable
             _cachedShowOutsideDays = ShowOutsideDays;
             _cachedWeeks = null;
         }
+
+        // Another custom day-name array gives other header names.
+        if (!ReferenceEquals(_cachedCustomDayNames, CustomDayNames))
+        {
+            _cachedCustomDayNames = CustomDayNames;
+            _cachedDayNames = null;
+        }
     }
 
     /// <summary>
@@ -451,6 +460,20 @@ public class BbCalendar : ComponentBase, IAsyncDisposable
     /// </summary>
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
+        if (firstRender)
+        {
+            try
+            {
+                _elementUtilsModule ??= await JS.InvokeAsync<IJSObjectReference>(
+                    "import", "./_content/TorbeMex.Primitives/js/primitives/element-utils.js");
+                await _elementUtilsModule.InvokeVoidAsync("preventKeys", _gridRef, HandledKeys);
+            }
+            catch (Exception ex) when (ex is JSDisconnectedException or TaskCanceledException or ObjectDisposedException)
+            {
+                // Circuit gone; nothing to set up
+            }
+        }
+
         if (firstRender && AutoFocus)
         {
             await FocusActiveDayAsync();
@@ -595,7 +618,11 @@ public class BbCalendar : ComponentBase, IAsyncDisposable
         InitializeFocusedDate();
     }
 
-    private bool ShouldPreventKeyDefault => true;
+    /// <summary>
+    /// The keys HandleKeyDown acts on.
+    /// </summary>
+    private static readonly string[] HandledKeys =
+        ["ArrowLeft", "ArrowDown", "ArrowRight", "ArrowUp", "Home", "End", "PageUp", "PageDown", "Enter", " "];
 
     /// <summary>
     /// The per-instance GUID prefix keeps ids unique when several calendars share a page. The
@@ -612,9 +639,7 @@ public class BbCalendar : ComponentBase, IAsyncDisposable
     /// </summary>
     private async Task HandleKeyDown(KeyboardEventArgs e)
     {
-        // Prevent default for navigation keys is handled by ShouldPreventKeyDefault
-        if (e.Key is not ("ArrowLeft" or "ArrowDown" or "ArrowRight" or "ArrowUp"
-            or "Home" or "End" or "PageUp" or "PageDown" or "Enter" or " "))
+        if (!HandledKeys.Contains(e.Key))
         {
             return;
         }

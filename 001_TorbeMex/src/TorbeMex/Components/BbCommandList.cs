@@ -12,6 +12,10 @@ public class BbCommandList : ComponentBase, IAsyncDisposable
 {
     private ElementReference _scrollRef;
     private IJSObjectReference? _jsModule;
+    /// <summary>
+    /// Set while OnLoadMore runs, so scroll checks that come back meanwhile ask for no second page.
+    /// </summary>
+    private bool _loadingMore;
 
     [CascadingParameter]
     public CommandContext? Context { get; set; }
@@ -68,11 +72,18 @@ public class BbCommandList : ComponentBase, IAsyncDisposable
                     _scrollRef,
                     80.0); // 80px threshold
 
-            // Further scroll events while the parent has not yet set IsLoading can raise
-            // OnLoadMore again.
-            if (isNearBottom)
+            // One load at a time, even while the parent has not yet set IsLoading.
+            if (isNearBottom && !_loadingMore)
             {
-                await OnLoadMore.InvokeAsync();
+                _loadingMore = true;
+                try
+                {
+                    await OnLoadMore.InvokeAsync();
+                }
+                finally
+                {
+                    _loadingMore = false;
+                }
             }
         }
         catch (Exception ex) when (ex is JSDisconnectedException or TaskCanceledException or ObjectDisposedException)

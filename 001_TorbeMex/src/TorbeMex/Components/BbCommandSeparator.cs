@@ -74,12 +74,12 @@ public class BbCommandSeparator : ComponentBase, IDisposable
     {
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", CssClass);
-        builder.AddAttribute(2, "style", MergedSeparatorStyle);
         builder.AddAttribute(3, "role", "separator");
         builder.AddAttribute(4, "aria-orientation", "horizontal");
-        // Caller attributes are added after the merged style; a caller "style" entry replaces it,
-        // and since it already holds the caller text, only the hide rule is lost.
         builder.AddMultipleAttributes(5, AdditionalAttributes);
+        // After the caller's attributes, so the merged style, which holds the caller's style and
+        // the hide rule, replaces the caller's own.
+        builder.AddAttribute(2, "style", MergedSeparatorStyle);
         builder.CloseElement();
     }
 

@@ -309,12 +309,14 @@ public class BbCommandVirtualizedGroup<TItem> : ComponentBase, IDisposable, IVir
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "id", $"vgroup-container-{_id}");
         builder.AddAttribute(2, "class", CssClass);
-        builder.AddAttribute(3, "style", MergedGroupStyle);
         builder.AddAttribute(4, "role", "group");
         // Points at the heading's id only when a heading is rendered, so there is never a dangling
         // label reference.
         builder.AddAttribute(5, "aria-labelledby", string.IsNullOrWhiteSpace(Heading) ? null : $"command-group-{_id}");
         builder.AddMultipleAttributes(6, AdditionalAttributes);
+        // After the caller's attributes, so the merged style, which holds the caller's style and
+        // the hide rule, replaces the caller's own.
+        builder.AddAttribute(3, "style", MergedGroupStyle);
 
         if (!string.IsNullOrWhiteSpace(Heading))
         {
@@ -509,10 +511,9 @@ public class BbCommandVirtualizedGroup<TItem> : ComponentBase, IDisposable, IVir
                 // while moving within a group.
                 var scrollBlock = (isFirstItem && isFirstGroup) ? "start" : "nearest";
 
-                var module = await JS.InvokeAsync<IJSObjectReference>("import",
+                await using var module = await JS.InvokeAsync<IJSObjectReference>("import",
                     "./_content/TorbeMex.Components/js/virtualization-scroll.js");
                 await module.InvokeVoidAsync("scrollElementIntoView", elementId, scrollBlock);
-                await module.DisposeAsync();
             }
             catch
             {

@@ -516,10 +516,6 @@ public class BbDashboardGrid : ComponentBase, IAsyncDisposable
         get
         {
             var parts = new List<string>();
-            if (MinWidth > 0)
-            {
-                parts.Add($"min-width: {MinWidth}px");
-            }
             if (MaxWidth > 0)
             {
                 parts.Add($"max-width: {MaxWidth}px");
@@ -551,6 +547,12 @@ public class BbDashboardGrid : ComponentBase, IAsyncDisposable
                 // Constrain total grid width to fixed-column area:
                 var fixedWidth = (ActiveColumns * effectiveCellWidth) + ((ActiveColumns - 1) * Gap);
                 style += $" width: {fixedWidth}px;";
+            }
+
+            // On the grid, not the wrapper, so a narrower container scrolls the grid inside it.
+            if (MinWidth > 0)
+            {
+                style += $" min-width: {MinWidth}px;";
             }
 
             // When the grid has no widgets, set a minimum height so the empty state fills
@@ -687,6 +689,8 @@ public class BbDashboardGrid : ComponentBase, IAsyncDisposable
         // back to it; the task is not awaited and its errors go nowhere.
         _ = InvokeAsync(async () =>
         {
+            // Read before the await below: the JS callback clears the flag as soon as Notify returns.
+            var insideCompact = _insideCompact;
             if (StateChanged.HasDelegate && State != null)
             {
                 // The same State object is passed back; the binding parent gets notified about
@@ -695,7 +699,7 @@ public class BbDashboardGrid : ComponentBase, IAsyncDisposable
             }
             // Flag compaction so OnAfterRenderAsync calls requestCompact.
             // Skip during JS callbacks — those already handle compaction.
-            if (!_insideCompact)
+            if (!insideCompact)
             {
                 _compactRequested = true;
             }

@@ -34,11 +34,11 @@ public class BbDashboardWidget : ComponentBase
 
     /// <summary>Gets or sets the minimum number of columns for resizing.</summary>
     [Parameter]
-    public int MinColumnSpan { get; set; } = 4;
+    public int MinColumnSpan { get; set; } = 1;
 
     /// <summary>Gets or sets the minimum number of rows for resizing.</summary>
     [Parameter]
-    public int MinRowSpan { get; set; } = 4;
+    public int MinRowSpan { get; set; } = 1;
 
     /// <summary>Gets or sets the maximum number of columns for resizing.</summary>
     [Parameter]

@@ -172,6 +172,7 @@ public class BbDatePicker : ComponentBase
         builder.AddComponentParameter(9, "Class", ButtonCssClass);
         builder.AddComponentParameter(10, "aria-required", Required ? "true" : null);
         builder.AddComponentParameter(11, "ChildContent", (RenderFragment)RenderButtonContent);
+        builder.AddComponentParameter(12, "Disabled", Disabled);
         builder.CloseComponent();
     }
 

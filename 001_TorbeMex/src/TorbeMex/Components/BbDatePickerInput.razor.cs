@@ -97,7 +97,7 @@ public class BbDatePickerInput : ComponentBase
         "flex h-10 w-[280px] items-center rounded-md border border-input bg-background text-base md:text-sm",
         "ring-offset-background focus-within:ring-2 focus-within:ring-ring focus-within:ring-offset-2",
         "transition-colors",
-        "aria-[invalid=true]:border-destructive",
+        IsInvalid ? "border-destructive" : null,
         Disabled ? "cursor-not-allowed opacity-50" : null,
         Class);
 

@@ -166,6 +166,13 @@ public class BbDialogProvider : ComponentBase, IAsyncDisposable
                 // Best effort -- Escape key is an enhancement
             }
 
+            // Disposed during the awaits above: its cleanup has already run, so this setup's
+            // pieces are released here.
+            if (disposed)
+            {
+                await CleanupJsAsync();
+            }
+
             return;
         }
 
@@ -332,6 +339,7 @@ public class BbDialogProvider : ComponentBase, IAsyncDisposable
             try
             {
                 await scrollLockCleanup.InvokeVoidAsync("apply");
+                await scrollLockCleanup.DisposeAsync();
             }
             catch (Exception ex) when (ex is JSDisconnectedException or TaskCanceledException or ObjectDisposedException)
             {

@@ -206,7 +206,7 @@ public class BbDrawerContent : ComponentBase, IAsyncDisposable
                 try
                 {
                     // Import scroll lock from portal module for consistency
-                    _portalModule = await JS.InvokeAsync<IJSObjectReference>("import",
+                    _portalModule ??= await JS.InvokeAsync<IJSObjectReference>("import",
                         "./_content/TorbeMex.Primitives/js/primitives/portal.js");
                     // lockBodyScroll returns a handle whose "apply" restores scrolling, and
                     // CleanupAsync calls it.
@@ -222,7 +222,7 @@ public class BbDrawerContent : ComponentBase, IAsyncDisposable
             // the flag when the key is pressed.
             try
             {
-                _escapeModule = await JS.InvokeAsync<IJSObjectReference>("import",
+                _escapeModule ??= await JS.InvokeAsync<IJSObjectReference>("import",
                     "./_content/TorbeMex.Primitives/js/primitives/escape-keydown.js");
                 // The .NET reference lets the escape script call JsOnEscapeKey; the instance id
                 // keeps this drawer's listener separate from other open drawers.
@@ -232,6 +232,13 @@ public class BbDrawerContent : ComponentBase, IAsyncDisposable
             catch (Exception ex) when (ex is JSDisconnectedException or TaskCanceledException or ObjectDisposedException or InvalidOperationException)
             {
                 // Ignore - JS/timing/state issues are non-critical
+            }
+
+            // Closed during the awaits above: the cleanup has already run, so this setup's pieces
+            // are released here.
+            if (Context?.IsOpen != true)
+            {
+                await CleanupAsync();
             }
         }
         else if (Context?.IsOpen != true && _isInitialized)
@@ -269,7 +276,7 @@ public class BbDrawerContent : ComponentBase, IAsyncDisposable
 
         if (_scrollLockCleanup != null)
         {
-            try { await _scrollLockCleanup.InvokeVoidAsync("apply"); } catch { }
+            try { await _scrollLockCleanup.InvokeVoidAsync("apply"); await _scrollLockCleanup.DisposeAsync(); } catch { }
             _scrollLockCleanup = null;
         }
 

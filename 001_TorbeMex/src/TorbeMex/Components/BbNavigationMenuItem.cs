@@ -15,6 +15,10 @@ public class BbNavigationMenuItem : ComponentBase
     /// </summary>
     private BbNavigationMenuTrigger? _trigger;
     private BbNavigationMenuContent? _content;
+    /// <summary>
+    /// Stands for the Value when none is given, so such an item opens and closes on its own.
+    /// </summary>
+    private readonly string _autoValue = Guid.NewGuid().ToString("N");
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
@@ -71,15 +75,15 @@ public class BbNavigationMenuItem : ComponentBase
     internal bool IsOpen
     {
         // Open state lives on the menu as one ActiveItem value, so opening one item closes the
-        // others. Items with the same Value, including two null Values, share one open state.
-        get => Menu?.ActiveItem == Value;
+        // others. Items with the same Value share one open state; each item without one has its own.
+        get => Menu?.ActiveItem == (Value ?? _autoValue);
         set
         {
             if (Menu != null)
             {
                 // Closing sets ActiveItem to null even when another item is active, so closing any
                 // item closes the whole menu.
-                Menu.ActiveItem = value ? Value : null;
+                Menu.ActiveItem = value ? Value ?? _autoValue : null;
             }
         }
     }

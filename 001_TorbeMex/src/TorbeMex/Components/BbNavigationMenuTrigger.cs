@@ -12,14 +12,18 @@ namespace TorbeMex.Components;
 /// Represents the trigger button for opening a NavigationMenu content panel.
 /// Inspired by shadcn/ui NavigationMenu.
 /// </summary>
-public class BbNavigationMenuTrigger : ComponentBase
+public class BbNavigationMenuTrigger : ComponentBase, IAsyncDisposable
 {
+    /// <summary>
+    /// The keys HandleKeyDown acts on; the script keeps their browser default from running.
+    /// </summary>
+    private static readonly string[] HandledKeys = ["ArrowRight", "ArrowLeft", "ArrowDown", "ArrowUp", "Enter", " ", "Escape"];
+
     /// <summary>
     /// Stays -1 when there is no parent menu, which turns off arrow-key movement between triggers.
     /// </summary>
     private int _triggerIndex = -1;
     private ElementReference _buttonRef;
-    private bool _preventKeyDefault;
     private IJSObjectReference? _navModule;
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
@@ -32,9 +36,6 @@ public class BbNavigationMenuTrigger : ComponentBase
         __builder.AddAttribute(5, "aria-expanded", MenuItem?.IsOpen == true ? "true" : "false");
         __builder.AddAttribute(6, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleClick));
         __builder.AddAttribute(7, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleKeyDown));
-        // The flag takes effect on the render after it changes, so it governs the browser default
-        // of the next key press, not the current one.
-        __builder.AddEventPreventDefaultAttribute(8, "onkeydown", _preventKeyDefault);
         __builder.AddAttribute(9, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseEnter));
         __builder.AddAttribute(10, "onmouseleave", EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseLeave));
         __builder.AddMultipleAttributes(11, AdditionalAttributes);
@@ -122,6 +123,24 @@ public class BbNavigationMenuTrigger : ComponentBase
         }
     }
 
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        if (firstRender)
+        {
+            await EnsureModuleLoaded();
+            try
+            {
+                // Only these keys lose their browser default, and from the first press on; Tab
+                // and the rest keep theirs.
+                await (_navModule?.InvokeVoidAsync("preventKeys", _buttonRef, HandledKeys) ?? ValueTask.CompletedTask);
+            }
+            catch (JSDisconnectedException)
+            {
+                // Circuit gone; nothing to set up
+            }
+        }
+    }
+
     private void HandleClick()
     {
         // Click opens the menu
@@ -133,22 +152,16 @@ public class BbNavigationMenuTrigger : ComponentBase
 
     private async Task HandleKeyDown(KeyboardEventArgs args)
     {
-        // Reset first so keys not handled below keep their browser default, such as Tab.
-        _preventKeyDefault = false;
-
         // Use JS-based centralized focus management
         switch (args.Key)
         {
             case "ArrowRight":
-                _preventKeyDefault = true;
                 await FocusTriggerAtOffset(1);
                 break;
             case "ArrowLeft":
-                _preventKeyDefault = true;
                 await FocusTriggerAtOffset(-1);
                 break;
             case "ArrowDown":
-                _preventKeyDefault = true;
                 if (MenuItem != null)
                 {
                     MenuItem.CancelCloseTimer();
@@ -161,18 +174,16 @@ public class BbNavigationMenuTrigger : ComponentBase
                 }
                 break;
             case "ArrowUp":
-                _preventKeyDefault = true;
                 // ArrowUp does nothing on trigger (only works in content)
                 break;
             case "Enter":
             case " ":
-                // Stops Space from scrolling the page and keeps Enter from triggering the button's
-                // click, which would open the panel again right after a toggle closed it.
-                _preventKeyDefault = true;
+                // Their prevented default stops Space from scrolling the page and keeps Enter from
+                // triggering the button's click, which would open the panel again right after a
+                // toggle closed it.
                 MenuItem?.Toggle();
                 break;
             case "Escape":
-                _preventKeyDefault = true;
                 if (MenuItem != null)
                 {
                     MenuItem.IsOpen = false;
@@ -248,6 +259,21 @@ public class BbNavigationMenuTrigger : ComponentBase
     {
         // Close on mouse leave (with delay via menu's timer)
         MenuItem?.StartCloseTimer();
+    }
+
+    /// <summary>
+    /// Releases the script module.
+    /// </summary>
+    public async ValueTask DisposeAsync()
+    {
+        try
+        {
+            await (_navModule?.DisposeAsync() ?? ValueTask.CompletedTask);
+        }
+        catch (JSDisconnectedException)
+        {
+            // Circuit gone; nothing to release
+        }
     }
 
     /// <summary>

@@ -12,8 +12,7 @@ public class BbToggle : ComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
         __builder.OpenComponent<global::TorbeMex.Primitives.Toggle.BbToggle>(0);
-        // The primitive takes a nullable value, but a non-null bool is always passed here, so the
-        // primitive always receives a value from this wrapper.
+        // A null Pressed leaves the primitive uncontrolled, starting from DefaultPressed.
         __builder.AddComponentParameter(1, "Pressed", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool?>(Pressed));
         __builder.AddComponentParameter(2, "PressedChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<bool>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, PressedChanged)));
         __builder.AddComponentParameter(3, "DefaultPressed", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(DefaultPressed));
@@ -30,7 +29,7 @@ public class BbToggle : ComponentBase
     }
 
     [Parameter]
-    public bool Pressed { get; set; }
+    public bool? Pressed { get; set; }
 
     [Parameter]
     public EventCallback<bool> PressedChanged { get; set; }

@@ -1,5 +1,7 @@
 // Keyboard handling for the NavigationMenu: arrow keys inside an open panel, Escape back to .NET.
 
+export { preventKeys } from '../../TorbeMex.Primitives/js/primitives/element-utils.js';
+
 const focusableSelector = 'a[href], button:not([disabled]), [role="menuitem"], [tabindex]:not([tabindex="-1"])';
 
 function items(el) {
