@@ -468,9 +468,9 @@ public class BbCalendar : ComponentBase, IAsyncDisposable
                     "import", "./_content/TorbeMex.Primitives/js/primitives/element-utils.js");
                 await _elementUtilsModule.InvokeVoidAsync("preventKeys", _gridRef, HandledKeys);
             }
-            catch (Exception ex) when (ex is JSDisconnectedException or TaskCanceledException or ObjectDisposedException)
+            catch
             {
-                // Circuit gone; nothing to set up
+                // Without the script every key keeps its browser default
             }
         }
 

@@ -128,15 +128,12 @@ public class BbNavigationMenuTrigger : ComponentBase, IAsyncDisposable
         if (firstRender)
         {
             await EnsureModuleLoaded();
-            try
+
+            if (_navModule != null)
             {
                 // Only these keys lose their browser default, and from the first press on; Tab
                 // and the rest keep theirs.
-                await (_navModule?.InvokeVoidAsync("preventKeys", _buttonRef, HandledKeys) ?? ValueTask.CompletedTask);
-            }
-            catch (JSDisconnectedException)
-            {
-                // Circuit gone; nothing to set up
+                await _navModule.InvokeVoidAsync("preventKeys", _buttonRef, HandledKeys);
             }
         }
     }
@@ -266,13 +263,16 @@ public class BbNavigationMenuTrigger : ComponentBase, IAsyncDisposable
     /// </summary>
     public async ValueTask DisposeAsync()
     {
-        try
+        if (_navModule != null)
         {
-            await (_navModule?.DisposeAsync() ?? ValueTask.CompletedTask);
-        }
-        catch (JSDisconnectedException)
-        {
-            // Circuit gone; nothing to release
+            try
+            {
+                await _navModule.DisposeAsync();
+            }
+            catch (JSDisconnectedException)
+            {
+                // Circuit gone; nothing to release
+            }
         }
     }
 
