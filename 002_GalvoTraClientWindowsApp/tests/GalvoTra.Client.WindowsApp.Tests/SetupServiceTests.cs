@@ -95,7 +95,7 @@ public sealed class SetupServiceTests(LocalAppData appData) : IAsyncLifetime
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
         ctx.Services.AddLocalization().AddTorbeMex().AddSingleton(setup);
         var cut = ctx.Render<SetupStep3>();
-        cut.WaitForElement("#repo-connect-existing", Wait).Change(true);
+        await cut.WaitForElement("#repo-connect-existing", Wait).ChangeAsync(new() { Value = true });
         Task Pick(string name) => cut.InvokeAsync(() => cut.FindComponent<BbSelect<Guid>>().Instance.ValueChanged.InvokeAsync(Store.Repositories.Single(r => r.DisplayName == name).Id));
         AngleSharp.Dom.IElement? Button(string text) => cut.FindAll("button").SingleOrDefault(b => b.TextContent.Contains(text));
 
