@@ -166,7 +166,7 @@ public class BbCalendar : ComponentBase, IAsyncDisposable
         builder.AddComponentParameter(11, "Size", ButtonSize.Icon);
         builder.AddComponentParameter(12, "Class", NavButtonClasses);
         builder.AddComponentParameter(13, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, PreviousMonth));
-        builder.AddComponentParameter(14, "AriaLabel", (string)Localizer["Calendar.GoToPreviousMonth"]);
+        builder.AddComponentParameter(14, "AriaLabel", Localizer["Calendar.GoToPreviousMonth"]);
         builder.AddAttribute(15, "ChildContent", (RenderFragment)(icon =>
         {
             icon.OpenComponent<LucideIcon>(16);
@@ -260,7 +260,7 @@ public class BbCalendar : ComponentBase, IAsyncDisposable
         builder.AddComponentParameter(66, "Size", ButtonSize.Icon);
         builder.AddComponentParameter(67, "Class", NavButtonClasses);
         builder.AddComponentParameter(68, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, NextMonth));
-        builder.AddComponentParameter(69, "AriaLabel", (string)Localizer["Calendar.GoToNextMonth"]);
+        builder.AddComponentParameter(69, "AriaLabel", Localizer["Calendar.GoToNextMonth"]);
         builder.AddAttribute(70, "ChildContent", (RenderFragment)(icon =>
         {
             icon.OpenComponent<LucideIcon>(71);
