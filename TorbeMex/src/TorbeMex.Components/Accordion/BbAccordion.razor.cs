@@ -43,23 +43,23 @@ public class BbAccordion : ComponentBase
     [Parameter(CaptureUnmatchedValues = true)]
     public Dictionary<string, object>? AdditionalAttributes { get; set; }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // Sequence numbers are fixed constants so Blazor can match frames between renders. Keep
         // them unique and in source order when adding parameters.
-        __builder.OpenComponent<Primitives.Accordion.BbAccordion>(0);
-        __builder.AddComponentParameter(1, "Value", Value);
-        __builder.AddComponentParameter(2, "ValueChanged", ValueChanged);
-        __builder.AddComponentParameter(3, "DefaultValue", DefaultValue);
-        __builder.AddComponentParameter(4, "OnValueChange", OnValueChange);
-        __builder.AddComponentParameter(5, "Type", Type);
-        __builder.AddComponentParameter(6, "Collapsible", Collapsible);
-        __builder.AddComponentParameter(7, "class", CssClass);
-        __builder.AddMultipleAttributes(8, AdditionalAttributes);
-        __builder.AddAttribute(9, "ChildContent", (RenderFragment)((__builder2) =>
+        builder.OpenComponent<Primitives.Accordion.BbAccordion>(0);
+        builder.AddComponentParameter(1, "Value", Value);
+        builder.AddComponentParameter(2, "ValueChanged", ValueChanged);
+        builder.AddComponentParameter(3, "DefaultValue", DefaultValue);
+        builder.AddComponentParameter(4, "OnValueChange", OnValueChange);
+        builder.AddComponentParameter(5, "Type", Type);
+        builder.AddComponentParameter(6, "Collapsible", Collapsible);
+        builder.AddComponentParameter(7, "class", CssClass);
+        builder.AddMultipleAttributes(8, AdditionalAttributes);
+        builder.AddAttribute(9, "ChildContent", (RenderFragment)((childBuilder) =>
         {
-            __builder2.AddContent(10, ChildContent);
+            childBuilder.AddContent(10, ChildContent);
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 }

@@ -29,24 +29,24 @@ public class BbAccordionContent : ComponentBase
     [Parameter]
     public bool ForceMount { get; set; } = true;
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<Primitives.Accordion.BbAccordionContent>(0);
-        __builder.AddComponentParameter(1, "ForceMount", ForceMount);
-        __builder.AddComponentParameter(2, "class", CssClass);
-        __builder.AddMultipleAttributes(3, AdditionalAttributes);
-        __builder.AddAttribute(4, "ChildContent", (RenderFragment)((__builder2) =>
+        builder.OpenComponent<Primitives.Accordion.BbAccordionContent>(0);
+        builder.AddComponentParameter(1, "ForceMount", ForceMount);
+        builder.AddComponentParameter(2, "class", CssClass);
+        builder.AddMultipleAttributes(3, AdditionalAttributes);
+        builder.AddAttribute(4, "ChildContent", (RenderFragment)((childBuilder) =>
         {
-            __builder2.OpenElement(5, "div");
+            childBuilder.OpenElement(5, "div");
             // min-h-0 lets the single grid row shrink to zero, and overflow-hidden clips the
             // content while collapsed.
-            __builder2.AddAttribute(6, "class", "overflow-hidden min-h-0");
-            __builder2.OpenElement(7, "div");
-            __builder2.AddAttribute(8, "class", "pb-4 pt-0 text-sm");
-            __builder2.AddContent(9, ChildContent);
-            __builder2.CloseElement();
-            __builder2.CloseElement();
+            childBuilder.AddAttribute(6, "class", "overflow-hidden min-h-0");
+            childBuilder.OpenElement(7, "div");
+            childBuilder.AddAttribute(8, "class", "pb-4 pt-0 text-sm");
+            childBuilder.AddContent(9, ChildContent);
+            childBuilder.CloseElement();
+            childBuilder.CloseElement();
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 }

@@ -32,17 +32,17 @@ public class BbAccordionItem : ComponentBase
     [Parameter(CaptureUnmatchedValues = true)]
     public Dictionary<string, object>? AdditionalAttributes { get; set; }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<Primitives.Accordion.BbAccordionItem>(0);
-        __builder.AddComponentParameter(1, "Value", Value);
-        __builder.AddComponentParameter(2, "Disabled", Disabled);
-        __builder.AddComponentParameter(3, "class", CssClass);
-        __builder.AddMultipleAttributes(4, AdditionalAttributes);
-        __builder.AddAttribute(5, "ChildContent", (RenderFragment)((__builder2) =>
+        builder.OpenComponent<Primitives.Accordion.BbAccordionItem>(0);
+        builder.AddComponentParameter(1, "Value", Value);
+        builder.AddComponentParameter(2, "Disabled", Disabled);
+        builder.AddComponentParameter(3, "class", CssClass);
+        builder.AddMultipleAttributes(4, AdditionalAttributes);
+        builder.AddAttribute(5, "ChildContent", (RenderFragment)((childBuilder) =>
         {
-            __builder2.AddContent(6, ChildContent);
+            childBuilder.AddContent(6, ChildContent);
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 }

@@ -31,28 +31,28 @@ public class BbBreadcrumbEllipsis : ComponentBase
 
     [Inject]
     private IBbLocalizer Localizer { get; set; } = default!;
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "span");
+        builder.OpenElement(0, "span");
         // The whole marker is hidden from assistive tech and marked presentational, so the text
         // below is hidden along with its parent.
-        __builder.AddAttribute(1, "role", "presentation");
-        __builder.AddAttribute(2, "aria-hidden", "true");
-        __builder.AddAttribute(3, "class", CssClass);
+        builder.AddAttribute(1, "role", "presentation");
+        builder.AddAttribute(2, "aria-hidden", "true");
+        builder.AddAttribute(3, "class", CssClass);
         // Unmatched attributes are added after role, aria-hidden and class. In Blazor a later
         // attribute with the same name wins, so callers can replace those values.
-        __builder.AddMultipleAttributes(4, AdditionalAttributes);
-        __builder.OpenComponent<LucideIcon>(5);
-        __builder.AddComponentParameter(6, "Name", "ellipsis");
-        __builder.AddComponentParameter(7, "Class", "h-4 w-4");
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(8, "\n    ");
-        __builder.OpenElement(9, "span");
-        __builder.AddAttribute(10, "class", "sr-only");
+        builder.AddMultipleAttributes(4, AdditionalAttributes);
+        builder.OpenComponent<LucideIcon>(5);
+        builder.AddComponentParameter(6, "Name", "ellipsis");
+        builder.AddComponentParameter(7, "Class", "h-4 w-4");
+        builder.CloseComponent();
+        builder.AddMarkupContent(8, "\n    ");
+        builder.OpenElement(9, "span");
+        builder.AddAttribute(10, "class", "sr-only");
         // The label text comes from the "Breadcrumb.More" localizer key, so its wording changes
         // with the culture.
-        __builder.AddContent(11, Localizer["Breadcrumb.More"]);
-        __builder.CloseElement();
-        __builder.CloseElement();
+        builder.AddContent(11, Localizer["Breadcrumb.More"]);
+        builder.CloseElement();
+        builder.CloseElement();
     }
 }

@@ -41,30 +41,30 @@ public class BbBreadcrumbItem : ComponentBase
     /// </summary>
     private int _pass = -1;
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         var __list = List;
         // A separator goes before every registered item except the first, so three items yield two
         // separators. Without AutoSeparator, or outside a list, no separator is emitted.
         if (__list is not null && __list.AutoSeparator && _itemIndex > 0)
         {
-            __builder.OpenComponent<BbBreadcrumbSeparator>(0);
+            builder.OpenComponent<BbBreadcrumbSeparator>(0);
             // Handed on only when set, so the separator falls back to its chevron otherwise.
             if (__list.SeparatorContent is not null)
             {
-                __builder.AddAttribute(1, "ChildContent", (RenderFragment)((__builder2) => {
-                    __builder2.AddContent(2, __list.SeparatorContent);
+                builder.AddAttribute(1, "ChildContent", (RenderFragment)((childBuilder) => {
+                    childBuilder.AddContent(2, __list.SeparatorContent);
                 }));
             }
-            __builder.CloseComponent();
+            builder.CloseComponent();
         }
         // The separator is a sibling of this li, not a child, so both sit directly inside the
         // list.
-        __builder.OpenElement(3, "li");
-        __builder.AddAttribute(4, "class", CssClass);
-        __builder.AddMultipleAttributes(5, AdditionalAttributes);
-        __builder.AddContent(6, ChildContent);
-        __builder.CloseElement();
+        builder.OpenElement(3, "li");
+        builder.AddAttribute(4, "class", CssClass);
+        builder.AddMultipleAttributes(5, AdditionalAttributes);
+        builder.AddContent(6, ChildContent);
+        builder.CloseElement();
     }
 
     /// <summary>

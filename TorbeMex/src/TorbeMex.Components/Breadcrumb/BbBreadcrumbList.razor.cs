@@ -40,19 +40,19 @@ public class BbBreadcrumbList : ComponentBase
 
     private int _itemCount;
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // Items find their list through this cascading value. An item placed outside any list gets
         // null and renders no auto separator.
-        __builder.OpenComponent<CascadingValue<BbBreadcrumbList>>(0);
-        __builder.AddAttribute(1, "Value", this);
+        builder.OpenComponent<CascadingValue<BbBreadcrumbList>>(0);
+        builder.AddAttribute(1, "Value", this);
         // Fixed: a change notice would hand the items their parameters a second time and number
         // them on past the reset. Items pick up fresh indexes as the list renders them again.
-        __builder.AddAttribute(2, "IsFixed", true);
-        __builder.AddAttribute(3, "ChildContent", (RenderFragment)((__builder2) => {
-            __builder2.AddContent(4, ChildContent);
+        builder.AddAttribute(2, "IsFixed", true);
+        builder.AddAttribute(3, "ChildContent", (RenderFragment)((childBuilder) => {
+            childBuilder.AddContent(4, ChildContent);
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 
     /// <summary>

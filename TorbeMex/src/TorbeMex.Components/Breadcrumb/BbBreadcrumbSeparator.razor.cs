@@ -30,28 +30,28 @@ public class BbBreadcrumbSeparator : ComponentBase
     private string CssClass => ClassNames.cn(
         "[&>svg]:w-3.5 [&>svg]:h-3.5",
         Class);
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "li");
+        builder.OpenElement(0, "li");
         // Marked presentational and hidden so screen readers skip the separators and read only the
         // items.
-        __builder.AddAttribute(1, "role", "presentation");
-        __builder.AddAttribute(2, "aria-hidden", "true");
-        __builder.AddAttribute(3, "class", CssClass);
-        __builder.AddMultipleAttributes(4, AdditionalAttributes);
+        builder.AddAttribute(1, "role", "presentation");
+        builder.AddAttribute(2, "aria-hidden", "true");
+        builder.AddAttribute(3, "class", CssClass);
+        builder.AddMultipleAttributes(4, AdditionalAttributes);
         // The chevron is only a fallback. Any ChildContent, even one that renders nothing,
         // replaces it.
         if (ChildContent is not null)
         {
-            __builder.AddContent(5, ChildContent);
+            builder.AddContent(5, ChildContent);
         }
         else
         {
-            __builder.OpenComponent<LucideIcon>(6);
-            __builder.AddComponentParameter(7, "Name", "chevron-right");
-            __builder.AddComponentParameter(8, "Class", "h-3.5 w-3.5");
-            __builder.CloseComponent();
+            builder.OpenComponent<LucideIcon>(6);
+            builder.AddComponentParameter(7, "Name", "chevron-right");
+            builder.AddComponentParameter(8, "Class", "h-3.5 w-3.5");
+            builder.CloseComponent();
         }
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 }

@@ -50,20 +50,20 @@ public class BbComboboxItem<TValue> : ComponentBase, IDisposable
         GC.SuppressFinalize(this);
     }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // In registration-only mode the item still registers with the parent but renders no
         // markup.
         if (!RegistrationOnly)
         {
-            __builder.OpenComponent<BbCommandItem>(0);
+            builder.OpenComponent<BbCommandItem>(0);
             // A null Value is passed as a null string.
-            __builder.AddComponentParameter(1, "Value", Value?.ToString());
-            __builder.AddComponentParameter(2, "OnSelect", EventCallback.Factory.Create(this, HandleSelect));
-            __builder.AddComponentParameter(3, "SearchText", Text);
-            __builder.AddComponentParameter(4, "Disabled", Disabled);
-            __builder.AddMultipleAttributes(5, AdditionalAttributes);
-            __builder.AddComponentParameter(6, "ChildContent", (RenderFragment)(content =>
+            builder.AddComponentParameter(1, "Value", Value?.ToString());
+            builder.AddComponentParameter(2, "OnSelect", EventCallback.Factory.Create(this, HandleSelect));
+            builder.AddComponentParameter(3, "SearchText", Text);
+            builder.AddComponentParameter(4, "Disabled", Disabled);
+            builder.AddMultipleAttributes(5, AdditionalAttributes);
+            builder.AddComponentParameter(6, "ChildContent", (RenderFragment)(content =>
             {
                 if (ChildContent != null)
                 {
@@ -91,7 +91,7 @@ public class BbComboboxItem<TValue> : ComponentBase, IDisposable
                 content.AddMarkupContent(21, "<path d=\"M20 6 9 17l-5-5\"></path>");
                 content.CloseElement();
             }));
-            __builder.CloseComponent();
+            builder.CloseComponent();
         }
     }
 }
