@@ -43,17 +43,17 @@ public class BbBreadcrumbItem : ComponentBase
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        var __list = List;
+        var list = List;
         // A separator goes before every registered item except the first, so three items yield two
         // separators. Without AutoSeparator, or outside a list, no separator is emitted.
-        if (__list is not null && __list.AutoSeparator && _itemIndex > 0)
+        if (list is not null && list.AutoSeparator && _itemIndex > 0)
         {
             builder.OpenComponent<BbBreadcrumbSeparator>(0);
             // Handed on only when set, so the separator falls back to its chevron otherwise.
-            if (__list.SeparatorContent is not null)
+            if (list.SeparatorContent is not null)
             {
                 builder.AddAttribute(1, "ChildContent", (RenderFragment)((childBuilder) => {
-                    childBuilder.AddContent(2, __list.SeparatorContent);
+                    childBuilder.AddContent(2, list.SeparatorContent);
                 }));
             }
             builder.CloseComponent();

@@ -103,7 +103,7 @@ public class BbCommandList : ComponentBase, IAsyncDisposable
         builder.AddAttribute(5, "aria-label", Localizer["Command.CommandList"]);
         builder.AddMultipleAttributes(6, AdditionalAttributes);
         // The captured reference is the element measured by isNearBottom.
-        builder.AddElementReferenceCapture(7, __value => _scrollRef = __value);
+        builder.AddElementReferenceCapture(7, element => _scrollRef = element);
         builder.AddContent(8, ChildContent);
 
         // Loading indicator
