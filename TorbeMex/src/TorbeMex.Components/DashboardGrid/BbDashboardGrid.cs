@@ -385,15 +385,15 @@ public class BbDashboardGrid : ComponentBase, IAsyncDisposable
             if (pos is null) continue;
 
             // Old position is captured before the update; event args reuse it as OldPosition.
-            var updated = pos with { };
-            _context.UpdateWidgetPositionSilent(change.Id, change.Col, change.Row, updated.ColumnSpan, updated.RowSpan);
+            var oldPosition = pos with { };
+            _context.UpdateWidgetPositionSilent(change.Id, change.Col, change.Row, oldPosition.ColumnSpan, oldPosition.RowSpan);
 
             // Only the dragged widget raises OnWidgetDragEnd; widgets pushed aside by reflow are
             // reported only through OnLayoutChanged.
             if (change.Id == draggedWidgetId && OnWidgetDragEnd.HasDelegate)
             {
-                var newPos = updated with { Column = change.Col, Row = change.Row };
-                dragArgs = new WidgetDragEventArgs { WidgetId = draggedWidgetId, OldPosition = updated, NewPosition = newPos };
+                var newPos = oldPosition with { Column = change.Col, Row = change.Row };
+                dragArgs = new WidgetDragEventArgs { WidgetId = draggedWidgetId, OldPosition = oldPosition, NewPosition = newPos };
             }
         }
 
