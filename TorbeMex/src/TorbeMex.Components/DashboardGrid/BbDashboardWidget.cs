@@ -106,7 +106,7 @@ public class BbDashboardWidget : ComponentBase
     /// The context reference the widget last tracked, so that a new cascaded context can be told
     /// apart from a re-render with the same one.
     /// </summary>
-    private DashboardGridContext? _subscribedContext;
+    private DashboardGridContext? _trackedContext;
 
     /// <inheritdoc />
     protected override void OnInitialized()
@@ -119,7 +119,7 @@ public class BbDashboardWidget : ComponentBase
     {
         // Only a change of context instance is handled here; parameter updates under the same
         // context leave the removed flag as it is.
-        if (!ReferenceEquals(Context, _subscribedContext))
+        if (!ReferenceEquals(Context, _trackedContext))
         {
             TrackContext();
 
@@ -135,7 +135,7 @@ public class BbDashboardWidget : ComponentBase
 
     private void TrackContext()
     {
-        _subscribedContext = Context;
+        _trackedContext = Context;
     }
 
     /// <summary>
