@@ -82,7 +82,7 @@ public class BbDataTableToolbar<TData> : ComponentBase where TData : class
         builder.AddAttribute(4, "class", "flex flex-1 items-center gap-2");
 
         builder.OpenComponent<BbInput>(5);
-        builder.AddComponentParameter(6, "Placeholder", (string)Localizer["DataTable.Search"]);
+        builder.AddComponentParameter(6, "Placeholder", Localizer["DataTable.Search"]);
         builder.AddComponentParameter(7, "Class", "h-8 w-[150px] lg:w-[250px]");
         builder.AddComponentParameter(8, "Value", _searchValue);
         // The local value is updated before the callback so a re-render during the callback shows
