@@ -159,14 +159,14 @@ public class BbDialogContent : ComponentBase
         // The left and top 50% offsets plus the negative 50% translates centre the panel on the
         // viewport regardless of its size.
         var baseClasses = "fixed left-[50%] top-[50%] z-50 grid w-full max-w-lg translate-x-[-50%] translate-y-[-50%]";
-        var animations = "gap-4 border bg-background p-6 shadow-lg duration-200";
-        var enter = "data-[state=open]:animate-in data-[state=closed]:animate-out";
-        var exit = "data-[state=closed]:fade-out-0 data-[state=open]:fade-in-0";
+        var panel = "gap-4 border bg-background p-6 shadow-lg duration-200";
+        var animate = "data-[state=open]:animate-in data-[state=closed]:animate-out";
+        var fade = "data-[state=closed]:fade-out-0 data-[state=open]:fade-in-0";
         var zoom = "data-[state=closed]:zoom-out-95 data-[state=open]:zoom-in-95";
         var rounded = "sm:rounded-lg";
 
         // Class is passed last so caller classes can override the defaults, assuming cn resolves
         // conflicting utilities in favour of later arguments.
-        return ClassNames.cn(baseClasses, animations, enter, exit, zoom, rounded, Class);
+        return ClassNames.cn(baseClasses, panel, animate, fade, zoom, rounded, Class);
     }
 }
