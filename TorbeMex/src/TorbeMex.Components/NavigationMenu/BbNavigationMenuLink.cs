@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 
@@ -23,8 +22,8 @@ public class BbNavigationMenuLink : ComponentBase
         __builder.AddAttribute(2, "class", CssClass);
         // Prefix matching marks the link active on sub-routes too; for example, a link to /docs is
         // highlighted on /docs/install.
-        __builder.AddAttribute(3, "Match", RuntimeHelpers.TypeCheck(Match));
-        __builder.AddAttribute(4, "ActiveClass", RuntimeHelpers.TypeCheck(ActiveCssClass));
+        __builder.AddAttribute(3, "Match", Match);
+        __builder.AddAttribute(4, "ActiveClass", ActiveCssClass);
         __builder.AddAttribute(5, "role", "menuitem");
         // Removed from the Tab order; focus reaches it through the menu's arrow-key navigation.
         __builder.AddAttribute(6, "tabindex", "-1"); // Keyboard navigation support

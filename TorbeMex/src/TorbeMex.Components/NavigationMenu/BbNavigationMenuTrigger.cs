@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using TorbeMex.Icons.Lucide.Components;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
@@ -44,7 +43,7 @@ public class BbNavigationMenuTrigger : ComponentBase, IAsyncDisposable
         __builder.AddMarkupContent(14, "\n    ");
         __builder.OpenComponent<LucideIcon>(15);
         __builder.AddAttribute(16, "Name", "chevron-down");
-        __builder.AddAttribute(17, "Class", RuntimeHelpers.TypeCheck(ChevronCssClass));
+        __builder.AddAttribute(17, "Class", ChevronCssClass);
         __builder.CloseComponent();
         __builder.CloseElement();
 

@@ -75,15 +75,15 @@ public class BbToast : ComponentBase
         __builder.AddAttribute(5, "onmouseleave", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseLeave));
         // Added after the built-in attributes, so a caller's matching attribute (for example role
         // or class) replaces the value above.
-        __builder.AddMultipleAttributes(6, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(AdditionalAttributes));
+        __builder.AddMultipleAttributes(6, AdditionalAttributes);
         // Default toasts never get an icon, even when ShowIcon is true.
         if (ShouldShowIcon)
         {
             __builder.OpenElement(7, "div");
             __builder.AddAttribute(8, "class", "shrink-0");
             __builder.OpenComponent<LucideIcon>(9);
-            __builder.AddComponentParameter(10, "Name", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(IconName));
-            __builder.AddComponentParameter(11, "Class", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(IconCssClass));
+            __builder.AddComponentParameter(10, "Name", IconName);
+            __builder.AddComponentParameter(11, "Class", IconCssClass);
             __builder.CloseComponent();
             __builder.CloseElement();
         }

@@ -281,16 +281,16 @@ public class BbToastProvider : ComponentBase, IAsyncDisposable
     {
         __builder.OpenElement(0, "div");
         __builder.AddAttribute(1, "class", GetContainerCssClass(EffectivePosition));
-        __builder.AddMultipleAttributes(2, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(AdditionalAttributes));
+        __builder.AddMultipleAttributes(2, AdditionalAttributes);
         foreach (var toast in GetToastsForPosition(null))
         {
             __builder.OpenComponent<global::TorbeMex.Components.BbToast>(3);
-            __builder.AddComponentParameter(4, "Data", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::TorbeMex.Components.ToastData>(toast));
-            __builder.AddComponentParameter(5, "Class", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string?>(toast.Class));
-            __builder.AddComponentParameter(6, "ShowCountdown", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(toast.ShowCountdown ?? ShowCountdown));
-            __builder.AddComponentParameter(7, "OnDismiss", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleDismiss(toast.Id))));
-            __builder.AddComponentParameter(8, "OnPause", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandlePause(toast.Id))));
-            __builder.AddComponentParameter(9, "OnResume", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleResume(toast.Id))));
+            __builder.AddComponentParameter(4, "Data", toast);
+            __builder.AddComponentParameter(5, "Class", toast.Class);
+            __builder.AddComponentParameter(6, "ShowCountdown", toast.ShowCountdown ?? ShowCountdown);
+            __builder.AddComponentParameter(7, "OnDismiss", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleDismiss(toast.Id)));
+            __builder.AddComponentParameter(8, "OnPause", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandlePause(toast.Id)));
+            __builder.AddComponentParameter(9, "OnResume", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleResume(toast.Id)));
             // Keying by id keeps each toast's component instance, and its hover state, tied to the
             // same toast as others come and go.
             __builder.SetKey(toast.Id);
@@ -304,12 +304,12 @@ public class BbToastProvider : ComponentBase, IAsyncDisposable
             foreach (var toast in GetToastsForPosition(customPosition))
             {
                 __builder.OpenComponent<global::TorbeMex.Components.BbToast>(12);
-                __builder.AddComponentParameter(13, "Data", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::TorbeMex.Components.ToastData>(toast));
-                __builder.AddComponentParameter(14, "Class", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string?>(toast.Class));
-                __builder.AddComponentParameter(15, "ShowCountdown", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(toast.ShowCountdown ?? ShowCountdown));
-                __builder.AddComponentParameter(16, "OnDismiss", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleDismiss(toast.Id))));
-                __builder.AddComponentParameter(17, "OnPause", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandlePause(toast.Id))));
-                __builder.AddComponentParameter(18, "OnResume", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleResume(toast.Id))));
+                __builder.AddComponentParameter(13, "Data", toast);
+                __builder.AddComponentParameter(14, "Class", toast.Class);
+                __builder.AddComponentParameter(15, "ShowCountdown", toast.ShowCountdown ?? ShowCountdown);
+                __builder.AddComponentParameter(16, "OnDismiss", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleDismiss(toast.Id)));
+                __builder.AddComponentParameter(17, "OnPause", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandlePause(toast.Id)));
+                __builder.AddComponentParameter(18, "OnResume", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleResume(toast.Id)));
                 __builder.SetKey(toast.Id);
                 __builder.CloseComponent();
             }

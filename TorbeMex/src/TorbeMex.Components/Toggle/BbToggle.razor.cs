@@ -13,14 +13,14 @@ public class BbToggle : ComponentBase
     {
         __builder.OpenComponent<global::TorbeMex.Primitives.Toggle.BbToggle>(0);
         // A null Pressed leaves the primitive uncontrolled, starting from DefaultPressed.
-        __builder.AddComponentParameter(1, "Pressed", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool?>(Pressed));
-        __builder.AddComponentParameter(2, "PressedChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<bool>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, PressedChanged)));
-        __builder.AddComponentParameter(3, "DefaultPressed", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(DefaultPressed));
-        __builder.AddComponentParameter(4, "Disabled", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Disabled));
+        __builder.AddComponentParameter(1, "Pressed", Pressed);
+        __builder.AddComponentParameter(2, "PressedChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, PressedChanged));
+        __builder.AddComponentParameter(3, "DefaultPressed", DefaultPressed);
+        __builder.AddComponentParameter(4, "Disabled", Disabled);
         __builder.AddComponentParameter(5, "class", CssClass);
         // Added after the fixed parameters, so unmatched caller attributes reach the primitive and
         // a duplicate replaces the value set above.
-        __builder.AddMultipleAttributes(6, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(AdditionalAttributes));
+        __builder.AddMultipleAttributes(6, AdditionalAttributes);
         __builder.AddAttribute(7, "ChildContent", (RenderFragment)((RenderTreeBuilder __builder2) =>
         {
             __builder2.AddContent(8, ChildContent);
