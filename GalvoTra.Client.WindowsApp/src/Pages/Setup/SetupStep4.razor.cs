@@ -35,28 +35,28 @@ public class SetupStep4 : ComponentBase
     private bool   _saving;
     private string? _error;
 
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "space-y-5");
-        __builder.OpenElement(2, "p");
-        __builder.AddAttribute(3, "class", "text-sm text-muted-foreground");
-        __builder.AddContent(4, Localizer["SetupStep4_Description"]);
-        __builder.CloseElement();
-        __builder.AddMarkupContent(5, "\n\n    \n    ");
-        __builder.OpenElement(6, "div");
-        __builder.AddAttribute(7, "class", "rounded-lg border p-3 space-y-1");
-        __builder.OpenElement(8, "p");
-        __builder.AddAttribute(9, "class", "text-xs font-medium text-muted-foreground uppercase tracking-wide");
-        __builder.AddContent(10, Localizer["SetupStep4_PathsSelected"]);
-        __builder.CloseElement();
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "space-y-5");
+        builder.OpenElement(2, "p");
+        builder.AddAttribute(3, "class", "text-sm text-muted-foreground");
+        builder.AddContent(4, Localizer["SetupStep4_Description"]);
+        builder.CloseElement();
+        builder.AddMarkupContent(5, "\n\n    \n    ");
+        builder.OpenElement(6, "div");
+        builder.AddAttribute(7, "class", "rounded-lg border p-3 space-y-1");
+        builder.OpenElement(8, "p");
+        builder.AddAttribute(9, "class", "text-xs font-medium text-muted-foreground uppercase tracking-wide");
+        builder.AddContent(10, Localizer["SetupStep4_PathsSelected"]);
+        builder.CloseElement();
         // With no paths selected, the summary shows the system-root text instead of an empty list.
         if (!Paths.Any())
         {
-            __builder.OpenElement(11, "p");
-            __builder.AddAttribute(12, "class", "text-sm text-muted-foreground");
-            __builder.AddContent(13, Localizer["SetupStep4_SystemRoot"]);
-            __builder.CloseElement();
+            builder.OpenElement(11, "p");
+            builder.AddAttribute(12, "class", "text-sm text-muted-foreground");
+            builder.AddContent(13, Localizer["SetupStep4_SystemRoot"]);
+            builder.CloseElement();
         }
         else
         {
@@ -64,106 +64,106 @@ public class SetupStep4 : ComponentBase
             // the line reads "+3" followed by the localized "more" text.
             foreach (var path in Paths.Take(5))
             {
-                __builder.OpenElement(14, "p");
-                __builder.AddAttribute(15, "class", "text-xs font-mono truncate");
-                __builder.AddContent(16, path);
-                __builder.CloseElement();
+                builder.OpenElement(14, "p");
+                builder.AddAttribute(15, "class", "text-xs font-mono truncate");
+                builder.AddContent(16, path);
+                builder.CloseElement();
             }
             if (Paths.Count > 5)
             {
-                __builder.OpenElement(17, "p");
-                __builder.AddAttribute(18, "class", "text-xs text-muted-foreground");
-                __builder.AddContent(19, "+");
-                __builder.AddContent(20, Paths.Count - 5);
-                __builder.AddContent(21, " ");
-                __builder.AddContent(22, Localizer["SetupStep4_More"]);
-                __builder.CloseElement();
+                builder.OpenElement(17, "p");
+                builder.AddAttribute(18, "class", "text-xs text-muted-foreground");
+                builder.AddContent(19, "+");
+                builder.AddContent(20, Paths.Count - 5);
+                builder.AddContent(21, " ");
+                builder.AddContent(22, Localizer["SetupStep4_More"]);
+                builder.CloseElement();
             }
         }
-        __builder.CloseElement();
-        __builder.AddMarkupContent(23, "\n\n    \n    ");
-        __builder.OpenElement(24, "div");
-        __builder.AddAttribute(25, "class", "space-y-1.5");
-        __builder.OpenElement(26, "label");
-        __builder.AddAttribute(27, "class", "text-sm font-medium");
-        __builder.AddContent(28, Localizer["SetupStep4_BackupTime"]);
-        __builder.CloseElement();
-        __builder.AddMarkupContent(29, "\n        ");
-        __builder.OpenComponent<BbInput>(30);
-        __builder.AddComponentParameter(31, "Type", InputType.Time);
-        __builder.AddComponentParameter(32, "Class", "w-36");
-        __builder.AddComponentParameter(33, "Value", _timeStr);
+        builder.CloseElement();
+        builder.AddMarkupContent(23, "\n\n    \n    ");
+        builder.OpenElement(24, "div");
+        builder.AddAttribute(25, "class", "space-y-1.5");
+        builder.OpenElement(26, "label");
+        builder.AddAttribute(27, "class", "text-sm font-medium");
+        builder.AddContent(28, Localizer["SetupStep4_BackupTime"]);
+        builder.CloseElement();
+        builder.AddMarkupContent(29, "\n        ");
+        builder.OpenComponent<BbInput>(30);
+        builder.AddComponentParameter(31, "Type", InputType.Time);
+        builder.AddComponentParameter(32, "Class", "w-36");
+        builder.AddComponentParameter(33, "Value", _timeStr);
         // Two-way binding is written out by hand. Every input change overwrites _timeStr, and
         // parsing is deferred until Finish.
-        __builder.AddComponentParameter(34, "ValueChanged", EventCallback.Factory.Create<string>(this, value => _timeStr = value));
-        __builder.AddComponentParameter(35, "ValueExpression", (System.Linq.Expressions.Expression<Func<string>>)(() => _timeStr));
-        __builder.CloseComponent();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(36, "\n\n    \n    ");
-        __builder.OpenComponent<BbAlert>(37);
-        __builder.AddAttribute(38, "ChildContent", (RenderFragment)(__builder2 =>
+        builder.AddComponentParameter(34, "ValueChanged", EventCallback.Factory.Create<string>(this, value => _timeStr = value));
+        builder.AddComponentParameter(35, "ValueExpression", (System.Linq.Expressions.Expression<Func<string>>)(() => _timeStr));
+        builder.CloseComponent();
+        builder.CloseElement();
+        builder.AddMarkupContent(36, "\n\n    \n    ");
+        builder.OpenComponent<BbAlert>(37);
+        builder.AddAttribute(38, "ChildContent", (RenderFragment)(content =>
         {
-            __builder2.OpenComponent<LucideIcon>(39);
-            __builder2.AddComponentParameter(40, "Name", "info");
-            __builder2.AddComponentParameter(41, "Size", 16);
-            __builder2.AddComponentParameter(42, "Class", "mr-2 shrink-0");
-            __builder2.CloseComponent();
-            __builder2.AddMarkupContent(43, "\n        ");
-            __builder2.OpenElement(44, "span");
-            __builder2.AddAttribute(45, "class", "text-sm");
-            __builder2.AddContent(46, Localizer["SetupStep4_FirstBackupNotice"]);
-            __builder2.CloseElement();
+            content.OpenComponent<LucideIcon>(39);
+            content.AddComponentParameter(40, "Name", "info");
+            content.AddComponentParameter(41, "Size", 16);
+            content.AddComponentParameter(42, "Class", "mr-2 shrink-0");
+            content.CloseComponent();
+            content.AddMarkupContent(43, "\n        ");
+            content.OpenElement(44, "span");
+            content.AddAttribute(45, "class", "text-sm");
+            content.AddContent(46, Localizer["SetupStep4_FirstBackupNotice"]);
+            content.CloseElement();
         }));
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(47, "\n\n    \n    ");
-        __builder.OpenElement(48, "div");
-        __builder.AddAttribute(49, "class", "flex gap-2 pt-2");
-        __builder.OpenComponent<BbButton>(50);
-        __builder.AddComponentParameter(51, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Finish));
+        builder.CloseComponent();
+        builder.AddMarkupContent(47, "\n\n    \n    ");
+        builder.OpenElement(48, "div");
+        builder.AddAttribute(49, "class", "flex gap-2 pt-2");
+        builder.OpenComponent<BbButton>(50);
+        builder.AddComponentParameter(51, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Finish));
         // Both buttons are disabled while _saving is set. This keeps a second Finish or a Back
         // from firing during an in-flight OnFinish.
-        __builder.AddComponentParameter(52, "Disabled", _saving);
-        __builder.AddAttribute(53, "ChildContent", (RenderFragment)(__builder2 =>
+        builder.AddComponentParameter(52, "Disabled", _saving);
+        builder.AddAttribute(53, "ChildContent", (RenderFragment)(content =>
         {
             if (_saving)
             {
-                __builder2.OpenComponent<LucideIcon>(54);
-                __builder2.AddComponentParameter(55, "Name", "loader");
-                __builder2.AddComponentParameter(56, "Size", 14);
-                __builder2.AddComponentParameter(57, "Class", "mr-2 animate-spin");
-                __builder2.CloseComponent();
+                content.OpenComponent<LucideIcon>(54);
+                content.AddComponentParameter(55, "Name", "loader");
+                content.AddComponentParameter(56, "Size", 14);
+                content.AddComponentParameter(57, "Class", "mr-2 animate-spin");
+                content.CloseComponent();
             }
-            __builder2.AddContent(58, Localizer["SetupStep4_FinishSetup"]);
-            __builder2.AddMarkupContent(59, "\n            ");
-            __builder2.OpenComponent<LucideIcon>(60);
-            __builder2.AddComponentParameter(61, "Name", "check");
-            __builder2.AddComponentParameter(62, "Size", 14);
-            __builder2.AddComponentParameter(63, "Class", "ml-2");
-            __builder2.CloseComponent();
+            content.AddContent(58, Localizer["SetupStep4_FinishSetup"]);
+            content.AddMarkupContent(59, "\n            ");
+            content.OpenComponent<LucideIcon>(60);
+            content.AddComponentParameter(61, "Name", "check");
+            content.AddComponentParameter(62, "Size", 14);
+            content.AddComponentParameter(63, "Class", "ml-2");
+            content.CloseComponent();
         }));
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(64, "\n        ");
-        __builder.OpenComponent<BbButton>(65);
-        __builder.AddComponentParameter(66, "Variant", ButtonVariant.Ghost);
-        __builder.AddComponentParameter(67, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Back));
-        __builder.AddComponentParameter(68, "Disabled", _saving);
-        __builder.AddAttribute(69, "ChildContent", (RenderFragment)(__builder2 =>
+        builder.CloseComponent();
+        builder.AddMarkupContent(64, "\n        ");
+        builder.OpenComponent<BbButton>(65);
+        builder.AddComponentParameter(66, "Variant", ButtonVariant.Ghost);
+        builder.AddComponentParameter(67, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Back));
+        builder.AddComponentParameter(68, "Disabled", _saving);
+        builder.AddAttribute(69, "ChildContent", (RenderFragment)(content =>
         {
-            __builder2.AddContent(70, Localizer["SetupStep4_Back"]);
+            content.AddContent(70, Localizer["SetupStep4_Back"]);
         }));
-        __builder.CloseComponent();
-        __builder.CloseElement();
+        builder.CloseComponent();
+        builder.CloseElement();
         if (_error != null)
         {
-            __builder.OpenComponent<BbAlert>(71);
-            __builder.AddComponentParameter(72, "Variant", AlertVariant.Destructive);
-            __builder.AddAttribute(73, "ChildContent", (RenderFragment)(__builder2 =>
+            builder.OpenComponent<BbAlert>(71);
+            builder.AddComponentParameter(72, "Variant", AlertVariant.Destructive);
+            builder.AddAttribute(73, "ChildContent", (RenderFragment)(content =>
             {
-                __builder2.AddContent(74, _error);
+                content.AddContent(74, _error);
             }));
-            __builder.CloseComponent();
+            builder.CloseComponent();
         }
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 
     /// <summary>

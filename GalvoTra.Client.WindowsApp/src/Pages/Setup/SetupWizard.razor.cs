@@ -40,31 +40,31 @@ public class SetupWizard : ComponentBase
     /// </summary>
     private RepositorySelectionResult _repositorySelection = new(RepositoryStrategy.CreateNew);
 
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<PageTitle>(0);
-        __builder.AddAttribute(1, "ChildContent", (RenderFragment)(__builder2 =>
+        builder.OpenComponent<PageTitle>(0);
+        builder.AddAttribute(1, "ChildContent", (RenderFragment)(content =>
         {
-            __builder2.AddContent(2, Localizer["PageTitle_Setup"]);
+            content.AddContent(2, Localizer["PageTitle_Setup"]);
         }));
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(3, "\n\n");
-        __builder.OpenElement(4, "div");
-        __builder.AddAttribute(5, "class", "flex min-h-[80vh] items-center justify-center");
-        __builder.OpenElement(6, "div");
-        __builder.AddAttribute(7, "class", "w-full max-w-lg space-y-6");
-        __builder.OpenElement(8, "div");
-        __builder.AddAttribute(9, "class", "space-y-2");
-        __builder.OpenElement(10, "div");
-        __builder.AddAttribute(11, "class", "flex items-center gap-2 text-xs text-muted-foreground");
-        __builder.OpenElement(12, "span");
+        builder.CloseComponent();
+        builder.AddMarkupContent(3, "\n\n");
+        builder.OpenElement(4, "div");
+        builder.AddAttribute(5, "class", "flex min-h-[80vh] items-center justify-center");
+        builder.OpenElement(6, "div");
+        builder.AddAttribute(7, "class", "w-full max-w-lg space-y-6");
+        builder.OpenElement(8, "div");
+        builder.AddAttribute(9, "class", "space-y-2");
+        builder.OpenElement(10, "div");
+        builder.AddAttribute(11, "class", "flex items-center gap-2 text-xs text-muted-foreground");
+        builder.OpenElement(12, "span");
         // Formats the localized step label with the current step and the fixed total of 4.
-        __builder.AddContent(13, string.Format(Localizer["Setup_Step"], _step, 4));
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(14, "\r\n            ");
-        __builder.OpenElement(15, "div");
-        __builder.AddAttribute(16, "class", "flex gap-1");
+        builder.AddContent(13, string.Format(Localizer["Setup_Step"], _step, 4));
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.AddMarkupContent(14, "\r\n            ");
+        builder.OpenElement(15, "div");
+        builder.AddAttribute(16, "class", "flex gap-1");
         for (int i = 1; i <= 4; i++)
         {
             // Bars up to and including the current step are filled. On step 2, for example, bars 1
@@ -72,79 +72,79 @@ public class SetupWizard : ComponentBase
             var barClass = i <= _step
                 ? "h-1.5 flex-1 rounded-full bg-primary"
                 : "h-1.5 flex-1 rounded-full bg-muted";
-            __builder.OpenElement(17, "div");
-            __builder.AddAttribute(18, "class", barClass);
-            __builder.CloseElement();
+            builder.OpenElement(17, "div");
+            builder.AddAttribute(18, "class", barClass);
+            builder.CloseElement();
         }
-        __builder.CloseElement();
-        __builder.AddMarkupContent(19, "\n            ");
-        __builder.OpenElement(20, "h1");
-        __builder.AddAttribute(21, "class", "text-xl font-bold");
-        __builder.AddContent(22, StepTitle(_step));
-        __builder.CloseElement();
-        __builder.CloseElement();
+        builder.CloseElement();
+        builder.AddMarkupContent(19, "\n            ");
+        builder.OpenElement(20, "h1");
+        builder.AddAttribute(21, "class", "text-xl font-bold");
+        builder.AddContent(22, StepTitle(_step));
+        builder.CloseElement();
+        builder.CloseElement();
         // While provisioning runs, the step components are replaced by the spinner. This unmounts
         // step 4 until loading ends.
         if (_isLoading)
         {
-            __builder.OpenElement(23, "div");
-            __builder.AddAttribute(24, "class", "flex flex-col items-center justify-center gap-4 py-12");
-            __builder.AddMarkupContent(25, "<svg class=\"h-8 w-8 animate-spin text-primary\" xmlns=\"http://www.w3.org/2000/svg\" fill=\"none\" viewBox=\"0 0 24 24\"><circle class=\"opacity-25\" cx=\"12\" cy=\"12\" r=\"10\" stroke=\"currentColor\" stroke-width=\"4\"></circle>\n                    <path class=\"opacity-75\" fill=\"currentColor\" d=\"M4 12a8 8 0 018-8V0C5.373 0 0 5.373 0 12h4zm2 5.291A7.962 7.962 0 014 12H0c0 3.042 1.135 5.824 3 7.938l3-2.647z\"></path></svg>\n                ");
-            __builder.OpenElement(26, "p");
-            __builder.AddAttribute(27, "class", "text-sm text-muted-foreground");
-            __builder.AddContent(28, _loadingMessage);
-            __builder.CloseElement();
-            __builder.CloseElement();
+            builder.OpenElement(23, "div");
+            builder.AddAttribute(24, "class", "flex flex-col items-center justify-center gap-4 py-12");
+            builder.AddMarkupContent(25, "<svg class=\"h-8 w-8 animate-spin text-primary\" xmlns=\"http://www.w3.org/2000/svg\" fill=\"none\" viewBox=\"0 0 24 24\"><circle class=\"opacity-25\" cx=\"12\" cy=\"12\" r=\"10\" stroke=\"currentColor\" stroke-width=\"4\"></circle>\n                    <path class=\"opacity-75\" fill=\"currentColor\" d=\"M4 12a8 8 0 018-8V0C5.373 0 0 5.373 0 12h4zm2 5.291A7.962 7.962 0 014 12H0c0 3.042 1.135 5.824 3 7.938l3-2.647z\"></path></svg>\n                ");
+            builder.OpenElement(26, "p");
+            builder.AddAttribute(27, "class", "text-sm text-muted-foreground");
+            builder.AddContent(28, _loadingMessage);
+            builder.CloseElement();
+            builder.CloseElement();
         }
         else
         {
             if (_step == 1)
             {
-                __builder.OpenComponent<SetupStep1>(29);
-                __builder.AddComponentParameter(30, "OnNext", EventCallback.Factory.Create(this, OnStep1Complete));
-                __builder.CloseComponent();
+                builder.OpenComponent<SetupStep1>(29);
+                builder.AddComponentParameter(30, "OnNext", EventCallback.Factory.Create(this, OnStep1Complete));
+                builder.CloseComponent();
             }
             if (_step == 2)
             {
-                __builder.OpenComponent<SetupStep2>(31);
-                __builder.AddComponentParameter(32, "OnNext", EventCallback.Factory.Create<(List<string> Paths, List<string> Excludes)>(this, OnStep2Complete));
-                __builder.AddComponentParameter(33, "OnBack", EventCallback.Factory.Create(this, () => _step--));
+                builder.OpenComponent<SetupStep2>(31);
+                builder.AddComponentParameter(32, "OnNext", EventCallback.Factory.Create<(List<string> Paths, List<string> Excludes)>(this, OnStep2Complete));
+                builder.AddComponentParameter(33, "OnBack", EventCallback.Factory.Create(this, () => _step--));
                 // The same list instances are passed to step 2 and step 4, so going back shows the
                 // earlier selection.
-                __builder.AddComponentParameter(34, "Paths", _paths);
-                __builder.AddComponentParameter(35, "Excludes", _excludes);
-                __builder.CloseComponent();
+                builder.AddComponentParameter(34, "Paths", _paths);
+                builder.AddComponentParameter(35, "Excludes", _excludes);
+                builder.CloseComponent();
             }
             if (_step == 3)
             {
-                __builder.OpenComponent<SetupStep3>(36);
-                __builder.AddComponentParameter(37, "OnNext", EventCallback.Factory.Create<RepositorySelectionResult>(this, OnStep3Complete));
-                __builder.AddComponentParameter(38, "OnBack", EventCallback.Factory.Create(this, () => _step--));
-                __builder.AddComponentParameter(39, "InitialSelection", _repositorySelection);
-                __builder.CloseComponent();
+                builder.OpenComponent<SetupStep3>(36);
+                builder.AddComponentParameter(37, "OnNext", EventCallback.Factory.Create<RepositorySelectionResult>(this, OnStep3Complete));
+                builder.AddComponentParameter(38, "OnBack", EventCallback.Factory.Create(this, () => _step--));
+                builder.AddComponentParameter(39, "InitialSelection", _repositorySelection);
+                builder.CloseComponent();
             }
             if (_step == 4)
             {
-                __builder.OpenComponent<SetupStep4>(40);
-                __builder.AddComponentParameter(41, "OnFinish", EventCallback.Factory.Create<TimeSpan>(this, OnFinish));
-                __builder.AddComponentParameter(42, "OnBack", EventCallback.Factory.Create(this, () => _step--));
-                __builder.AddComponentParameter(43, "Paths", _paths);
-                __builder.AddComponentParameter(44, "Excludes", _excludes);
-                __builder.CloseComponent();
+                builder.OpenComponent<SetupStep4>(40);
+                builder.AddComponentParameter(41, "OnFinish", EventCallback.Factory.Create<TimeSpan>(this, OnFinish));
+                builder.AddComponentParameter(42, "OnBack", EventCallback.Factory.Create(this, () => _step--));
+                builder.AddComponentParameter(43, "Paths", _paths);
+                builder.AddComponentParameter(44, "Excludes", _excludes);
+                builder.CloseComponent();
             }
         }
         if (_error != null)
         {
-            __builder.OpenComponent<BbAlert>(45);
-            __builder.AddComponentParameter(46, "Variant", AlertVariant.Destructive);
-            __builder.AddAttribute(47, "ChildContent", (RenderFragment)(__builder2 =>
+            builder.OpenComponent<BbAlert>(45);
+            builder.AddComponentParameter(46, "Variant", AlertVariant.Destructive);
+            builder.AddAttribute(47, "ChildContent", (RenderFragment)(content =>
             {
-                __builder2.AddContent(48, _error);
+                content.AddContent(48, _error);
             }));
-            __builder.CloseComponent();
+            builder.CloseComponent();
         }
-        __builder.CloseElement();
-        __builder.CloseElement();
+        builder.CloseElement();
+        builder.CloseElement();
     }
 
     private string StepTitle(int step) => step switch
