@@ -133,7 +133,7 @@ public class SetupStep1 : ComponentBase
         {
             // If StartAsync fails after this line, _email is already set but nothing shows it,
             // because _done is still false.
-            _email = await Setup_Email();
+            _email = await SignInForEmailAsync();
             await State.StartAsync();
             _done = true;
         }
@@ -147,7 +147,7 @@ public class SetupStep1 : ComponentBase
         }
     }
 
-    private async Task<string> Setup_Email()
+    private async Task<string> SignInForEmailAsync()
     {
         var jwt = await Auth.LoginAsync();
         return ParseEmailFromJwt(jwt);
