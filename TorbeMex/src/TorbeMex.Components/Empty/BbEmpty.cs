@@ -106,50 +106,50 @@ public class BbEmpty : ComponentBase
 
     private string DescriptionClass => "text-sm text-muted-foreground mt-1 max-w-sm";
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // Sequence numbers are fixed constants, one per source position, so the diffing can match
         // elements across renders even when optional branches are skipped.
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", CssClass);
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", CssClass);
         // Attributes are spliced in after class, so a "class" entry in AdditionalAttributes
         // overrides CssClass; use the Class parameter to extend the classes instead.
-        __builder.AddMultipleAttributes(2, AdditionalAttributes);
+        builder.AddMultipleAttributes(2, AdditionalAttributes);
 
         if (Icon is not null)
         {
-            __builder.OpenElement(3, "div");
-            __builder.AddAttribute(4, "class", IconContainerClass);
-            __builder.AddContent(5, Icon);
-            __builder.CloseElement();
+            builder.OpenElement(3, "div");
+            builder.AddAttribute(4, "class", IconContainerClass);
+            builder.AddContent(5, Icon);
+            builder.CloseElement();
         }
 
         // Null and empty strings both skip the element, so an empty title leaves no blank h3
         // behind.
         if (!string.IsNullOrEmpty(Title))
         {
-            __builder.OpenElement(6, "h3");
-            __builder.AddAttribute(7, "class", TitleClass);
-            __builder.AddContent(8, Title);
-            __builder.CloseElement();
+            builder.OpenElement(6, "h3");
+            builder.AddAttribute(7, "class", TitleClass);
+            builder.AddContent(8, Title);
+            builder.CloseElement();
         }
 
         if (!string.IsNullOrEmpty(Description))
         {
-            __builder.OpenElement(9, "p");
-            __builder.AddAttribute(10, "class", DescriptionClass);
-            __builder.AddContent(11, Description);
-            __builder.CloseElement();
+            builder.OpenElement(9, "p");
+            builder.AddAttribute(10, "class", DescriptionClass);
+            builder.AddContent(11, Description);
+            builder.CloseElement();
         }
 
         if (ChildContent is not null)
         {
-            __builder.OpenElement(12, "div");
-            __builder.AddAttribute(13, "class", "mt-4");
-            __builder.AddContent(14, ChildContent);
-            __builder.CloseElement();
+            builder.OpenElement(12, "div");
+            builder.AddAttribute(13, "class", "mt-4");
+            builder.AddContent(14, ChildContent);
+            builder.CloseElement();
         }
 
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 }

@@ -23,28 +23,28 @@ public class BbNavigationMenuContent : ComponentBase, IAsyncDisposable
     private bool _moduleLoaded;
     private bool _wasOpen;
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // Nothing is emitted while closed, which removes the element from the DOM; the closed
         // data-state value is therefore never rendered here.
         if (MenuItem?.IsOpen == true)
         {
-            __builder.OpenElement(0, "div");
-            __builder.AddAttribute(1, "class", CssClass);
-            __builder.AddAttribute(2, "role", "menu");
+            builder.OpenElement(0, "div");
+            builder.AddAttribute(1, "class", CssClass);
+            builder.AddAttribute(2, "role", "menu");
             // A null value makes Blazor omit the attribute, so the panel is only programmatically
             // focusable when keyboard navigation is on.
-            __builder.AddAttribute(3, "tabindex", IsKeyboardNavigationEnabled ? -1 : null);
-            __builder.AddAttribute(4, "data-state", MenuItem?.IsOpen == true ? "open" : "closed");
-            __builder.AddAttribute(5, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseEnter));
-            __builder.AddAttribute(6, "onmouseleave", EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseLeave));
-            __builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleClick));
+            builder.AddAttribute(3, "tabindex", IsKeyboardNavigationEnabled ? -1 : null);
+            builder.AddAttribute(4, "data-state", MenuItem?.IsOpen == true ? "open" : "closed");
+            builder.AddAttribute(5, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseEnter));
+            builder.AddAttribute(6, "onmouseleave", EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseLeave));
+            builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleClick));
             // Added after the fixed attributes so caller-supplied attributes with the same name
             // override them.
-            __builder.AddMultipleAttributes(8, AdditionalAttributes);
-            __builder.AddElementReferenceCapture(9, __value => _contentRef = __value);
-            __builder.AddContent(10, ChildContent);
-            __builder.CloseElement();
+            builder.AddMultipleAttributes(8, AdditionalAttributes);
+            builder.AddElementReferenceCapture(9, __value => _contentRef = __value);
+            builder.AddContent(10, ChildContent);
+            builder.CloseElement();
         }
     }
 

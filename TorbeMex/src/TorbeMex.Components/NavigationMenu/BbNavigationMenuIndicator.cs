@@ -13,13 +13,13 @@ public class BbNavigationMenuIndicator : ComponentBase
     /// Decorative arrow under the active item; its data-state styling needs a data-state attribute
     /// supplied through AdditionalAttributes.
     /// </summary>
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", CssClass);
-        __builder.AddMultipleAttributes(2, AdditionalAttributes);
-        __builder.AddMarkupContent(3, "<div class=\"relative top-[60%] h-2 w-2 rotate-45 rounded-tl-sm bg-border shadow-md\"></div>");
-        __builder.CloseElement();
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", CssClass);
+        builder.AddMultipleAttributes(2, AdditionalAttributes);
+        builder.AddMarkupContent(3, "<div class=\"relative top-[60%] h-2 w-2 rotate-45 rounded-tl-sm bg-border shadow-md\"></div>");
+        builder.CloseElement();
 
     }
 

@@ -20,22 +20,22 @@ public class BbNavigationMenuItem : ComponentBase
     /// </summary>
     private readonly string _autoValue = Guid.NewGuid().ToString("N");
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "li");
-        __builder.AddAttribute(1, "class", CssClass);
-        __builder.AddMultipleAttributes(2, AdditionalAttributes);
-        __builder.OpenComponent<CascadingValue<BbNavigationMenuItem>>(3);
-        __builder.AddAttribute(4, "Value", this);
+        builder.OpenElement(0, "li");
+        builder.AddAttribute(1, "class", CssClass);
+        builder.AddMultipleAttributes(2, AdditionalAttributes);
+        builder.OpenComponent<CascadingValue<BbNavigationMenuItem>>(3);
+        builder.AddAttribute(4, "Value", this);
         // IsFixed is valid because the cascaded value is this same instance for the item's
         // lifetime.
-        __builder.AddAttribute(5, "IsFixed", true);
-        __builder.AddAttribute(6, "ChildContent", (RenderFragment)(__builder2 =>
+        builder.AddAttribute(5, "IsFixed", true);
+        builder.AddAttribute(6, "ChildContent", (RenderFragment)(childBuilder =>
         {
-            __builder2.AddContent(7, ChildContent);
+            childBuilder.AddContent(7, ChildContent);
         }));
-        __builder.CloseComponent();
-        __builder.CloseElement();
+        builder.CloseComponent();
+        builder.CloseElement();
 
     }
 

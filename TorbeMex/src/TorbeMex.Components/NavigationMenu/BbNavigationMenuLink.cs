@@ -15,25 +15,25 @@ public class BbNavigationMenuLink : ComponentBase
     /// Wraps NavLink so route matching and the active class come from the router instead of from
     /// menu state.
     /// </summary>
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<NavLink>(0);
-        __builder.AddAttribute(1, "href", Href);
-        __builder.AddAttribute(2, "class", CssClass);
+        builder.OpenComponent<NavLink>(0);
+        builder.AddAttribute(1, "href", Href);
+        builder.AddAttribute(2, "class", CssClass);
         // Prefix matching marks the link active on sub-routes too; for example, a link to /docs is
         // highlighted on /docs/install.
-        __builder.AddAttribute(3, "Match", Match);
-        __builder.AddAttribute(4, "ActiveClass", ActiveCssClass);
-        __builder.AddAttribute(5, "role", "menuitem");
+        builder.AddAttribute(3, "Match", Match);
+        builder.AddAttribute(4, "ActiveClass", ActiveCssClass);
+        builder.AddAttribute(5, "role", "menuitem");
         // Removed from the Tab order; focus reaches it through the menu's arrow-key navigation.
-        __builder.AddAttribute(6, "tabindex", "-1"); // Keyboard navigation support
+        builder.AddAttribute(6, "tabindex", "-1"); // Keyboard navigation support
         // Comes after the defaults, so a caller can override role or tabindex.
-        __builder.AddMultipleAttributes(7, AdditionalAttributes);
-        __builder.AddAttribute(8, "ChildContent", (RenderFragment)(__builder2 =>
+        builder.AddMultipleAttributes(7, AdditionalAttributes);
+        builder.AddAttribute(8, "ChildContent", (RenderFragment)(childBuilder =>
         {
-            __builder2.AddContent(9, ChildContent);
+            childBuilder.AddContent(9, ChildContent);
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
 
     }
 

@@ -13,13 +13,13 @@ public class BbNavigationMenuList : ComponentBase
     /// Horizontal container for the items; the group class lets descendants style themselves from
     /// the list's hover or focus state.
     /// </summary>
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "ul");
-        __builder.AddAttribute(1, "class", CssClass);
-        __builder.AddMultipleAttributes(2, AdditionalAttributes);
-        __builder.AddContent(3, ChildContent);
-        __builder.CloseElement();
+        builder.OpenElement(0, "ul");
+        builder.AddAttribute(1, "class", CssClass);
+        builder.AddMultipleAttributes(2, AdditionalAttributes);
+        builder.AddContent(3, ChildContent);
+        builder.CloseElement();
 
     }
 

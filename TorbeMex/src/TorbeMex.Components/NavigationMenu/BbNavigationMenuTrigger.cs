@@ -25,27 +25,27 @@ public class BbNavigationMenuTrigger : ComponentBase, IAsyncDisposable
     private ElementReference _buttonRef;
     private IJSObjectReference? _navModule;
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "button");
-        __builder.AddAttribute(1, "type", "button");
-        __builder.AddAttribute(2, "class", CssClass);
-        __builder.AddAttribute(3, "data-state", MenuItem?.IsOpen == true ? "open" : "closed");
-        __builder.AddAttribute(4, "aria-haspopup", "menu");
-        __builder.AddAttribute(5, "aria-expanded", MenuItem?.IsOpen == true ? "true" : "false");
-        __builder.AddAttribute(6, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleClick));
-        __builder.AddAttribute(7, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleKeyDown));
-        __builder.AddAttribute(9, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseEnter));
-        __builder.AddAttribute(10, "onmouseleave", EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseLeave));
-        __builder.AddMultipleAttributes(11, AdditionalAttributes);
-        __builder.AddElementReferenceCapture(12, __value => _buttonRef = __value);
-        __builder.AddContent(13, ChildContent);
-        __builder.AddMarkupContent(14, "\n    ");
-        __builder.OpenComponent<LucideIcon>(15);
-        __builder.AddAttribute(16, "Name", "chevron-down");
-        __builder.AddAttribute(17, "Class", ChevronCssClass);
-        __builder.CloseComponent();
-        __builder.CloseElement();
+        builder.OpenElement(0, "button");
+        builder.AddAttribute(1, "type", "button");
+        builder.AddAttribute(2, "class", CssClass);
+        builder.AddAttribute(3, "data-state", MenuItem?.IsOpen == true ? "open" : "closed");
+        builder.AddAttribute(4, "aria-haspopup", "menu");
+        builder.AddAttribute(5, "aria-expanded", MenuItem?.IsOpen == true ? "true" : "false");
+        builder.AddAttribute(6, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleClick));
+        builder.AddAttribute(7, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleKeyDown));
+        builder.AddAttribute(9, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseEnter));
+        builder.AddAttribute(10, "onmouseleave", EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseLeave));
+        builder.AddMultipleAttributes(11, AdditionalAttributes);
+        builder.AddElementReferenceCapture(12, __value => _buttonRef = __value);
+        builder.AddContent(13, ChildContent);
+        builder.AddMarkupContent(14, "\n    ");
+        builder.OpenComponent<LucideIcon>(15);
+        builder.AddAttribute(16, "Name", "chevron-down");
+        builder.AddAttribute(17, "Class", ChevronCssClass);
+        builder.CloseComponent();
+        builder.CloseElement();
 
     }
 

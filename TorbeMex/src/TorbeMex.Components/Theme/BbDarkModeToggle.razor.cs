@@ -11,19 +11,19 @@ namespace TorbeMex.Components;
 /// </summary>
 public class BbDarkModeToggle : ComponentBase, IDisposable
 {
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<BbButton>(0);
-        __builder.AddComponentParameter(1, "Variant", Variant);
-        __builder.AddComponentParameter(2, "Size", Size);
-        __builder.AddComponentParameter(3, "Class", Class);
-        __builder.AddComponentParameter(4, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClick));
+        builder.OpenComponent<BbButton>(0);
+        builder.AddComponentParameter(1, "Variant", Variant);
+        builder.AddComponentParameter(2, "Size", Size);
+        builder.AddComponentParameter(3, "Class", Class);
+        builder.AddComponentParameter(4, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClick));
         // The aria-label names the opposite mode, because it describes what the click does, while
         // the visible label names the current mode.
-        __builder.AddComponentParameter(5, "aria-label", AriaLabel);
-        __builder.AddMultipleAttributes(6, AdditionalAttributes);
-        __builder.AddComponentParameter(7, "ChildContent", (RenderFragment)RenderButtonContent);
-        __builder.CloseComponent();
+        builder.AddComponentParameter(5, "aria-label", AriaLabel);
+        builder.AddMultipleAttributes(6, AdditionalAttributes);
+        builder.AddComponentParameter(7, "ChildContent", (RenderFragment)RenderButtonContent);
+        builder.CloseComponent();
     }
 
     /// <summary>

@@ -51,15 +51,15 @@ public class BbThemeSwitcher : ComponentBase, IDisposable
     private const string SelectedClass = "border-foreground bg-accent";
     private const string UnselectedClass = "border-input hover:bg-accent/50";
 
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<BbPopover>(0);
-        __builder.AddMultipleAttributes(1, AdditionalAttributes);
-        __builder.AddComponentParameter(2, "Open", (bool?)isOpen);
+        builder.OpenComponent<BbPopover>(0);
+        builder.AddMultipleAttributes(1, AdditionalAttributes);
+        builder.AddComponentParameter(2, "Open", (bool?)isOpen);
         // The popover's open state is held here and passed back through OpenChanged, so the
         // popover stays controlled by this component.
-        __builder.AddComponentParameter(3, "OpenChanged", EventCallback.Factory.Create<bool>(this, value => isOpen = value));
-        __builder.AddComponentParameter(4, "ChildContent", (RenderFragment)(popover =>
+        builder.AddComponentParameter(3, "OpenChanged", EventCallback.Factory.Create<bool>(this, value => isOpen = value));
+        builder.AddComponentParameter(4, "ChildContent", (RenderFragment)(popover =>
         {
             popover.OpenComponent<BbPopoverTrigger>(0);
             popover.AddComponentParameter(1, "AsChild", true);
@@ -73,7 +73,7 @@ public class BbThemeSwitcher : ComponentBase, IDisposable
             popover.AddComponentParameter(7, "ChildContent", (RenderFragment)RenderPanel);
             popover.CloseComponent();
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 
     private void RenderTrigger(RenderTreeBuilder builder)
@@ -325,36 +325,36 @@ public class BbThemeSwitcher : ComponentBase, IDisposable
     /// The selected chip gets a bordered swatch with a check mark; both branches use distinct
     /// sequence numbers so switching selection replaces the span rather than patching it.
     /// </summary>
-    private RenderFragment ColorChip(string label, string swatch, bool isSelected, Func<Task> onClick) => __builder =>
+    private RenderFragment ColorChip(string label, string swatch, bool isSelected, Func<Task> onClick) => builder =>
     {
-        __builder.OpenElement(0, "button");
-        __builder.AddAttribute(1, "type", "button");
-        __builder.AddAttribute(2, "class", ClassNames.cn("inline-flex items-center gap-1.5 rounded-md border px-2 py-1.5 text-xs transition-colors",
+        builder.OpenElement(0, "button");
+        builder.AddAttribute(1, "type", "button");
+        builder.AddAttribute(2, "class", ClassNames.cn("inline-flex items-center gap-1.5 rounded-md border px-2 py-1.5 text-xs transition-colors",
             isSelected ? SelectedClass : UnselectedClass));
-        __builder.AddAttribute(3, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, onClick));
-        __builder.AddAttribute(4, "aria-pressed", isSelected.ToString().ToLowerInvariant());
+        builder.AddAttribute(3, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, onClick));
+        builder.AddAttribute(4, "aria-pressed", isSelected.ToString().ToLowerInvariant());
         if (isSelected)
         {
-            __builder.OpenElement(5, "span");
-            __builder.AddAttribute(6, "class", "flex h-4 w-4 shrink-0 items-center justify-center rounded-full border-2 border-foreground");
+            builder.OpenElement(5, "span");
+            builder.AddAttribute(6, "class", "flex h-4 w-4 shrink-0 items-center justify-center rounded-full border-2 border-foreground");
             // The swatch string goes straight into the inline style, so it must be a complete CSS
             // colour value such as an oklch() expression.
-            __builder.AddAttribute(7, "style", "background-color: " + swatch + ";");
-            __builder.OpenComponent<LucideIcon>(8);
-            __builder.AddComponentParameter(9, "Name", "check");
-            __builder.AddComponentParameter(10, "Class", "h-2.5 w-2.5 text-white");
-            __builder.CloseComponent();
-            __builder.CloseElement();
+            builder.AddAttribute(7, "style", "background-color: " + swatch + ";");
+            builder.OpenComponent<LucideIcon>(8);
+            builder.AddComponentParameter(9, "Name", "check");
+            builder.AddComponentParameter(10, "Class", "h-2.5 w-2.5 text-white");
+            builder.CloseComponent();
+            builder.CloseElement();
         }
         else
         {
-            __builder.OpenElement(11, "span");
-            __builder.AddAttribute(12, "class", "h-4 w-4 shrink-0 rounded-full");
-            __builder.AddAttribute(13, "style", "background-color: " + swatch + ";");
-            __builder.CloseElement();
+            builder.OpenElement(11, "span");
+            builder.AddAttribute(12, "class", "h-4 w-4 shrink-0 rounded-full");
+            builder.AddAttribute(13, "style", "background-color: " + swatch + ";");
+            builder.CloseElement();
         }
-        __builder.AddContent(14, label);
-        __builder.CloseElement();
+        builder.AddContent(14, label);
+        builder.CloseElement();
     };
 
     /// <summary>

@@ -63,89 +63,89 @@ public class BbToast : ComponentBase
     /// Sequence numbers are fixed per source position so the diff can match nodes across renders;
     /// reusing or reordering them makes Blazor rebuild elements instead of patching them.
     /// </summary>
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", CssClass);
-        __builder.AddAttribute(2, "role", "alert");
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", CssClass);
+        builder.AddAttribute(2, "role", "alert");
         // Always "open", so the closed-state slide and fade classes never apply from this
         // component.
-        __builder.AddAttribute(3, "data-state", "open");
-        __builder.AddAttribute(4, "onmouseenter", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseEnter));
-        __builder.AddAttribute(5, "onmouseleave", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseLeave));
+        builder.AddAttribute(3, "data-state", "open");
+        builder.AddAttribute(4, "onmouseenter", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseEnter));
+        builder.AddAttribute(5, "onmouseleave", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, HandleMouseLeave));
         // Added after the built-in attributes, so a caller's matching attribute (for example role
         // or class) replaces the value above.
-        __builder.AddMultipleAttributes(6, AdditionalAttributes);
+        builder.AddMultipleAttributes(6, AdditionalAttributes);
         // Default toasts never get an icon, even when ShowIcon is true.
         if (ShouldShowIcon)
         {
-            __builder.OpenElement(7, "div");
-            __builder.AddAttribute(8, "class", "shrink-0");
-            __builder.OpenComponent<LucideIcon>(9);
-            __builder.AddComponentParameter(10, "Name", IconName);
-            __builder.AddComponentParameter(11, "Class", IconCssClass);
-            __builder.CloseComponent();
-            __builder.CloseElement();
+            builder.OpenElement(7, "div");
+            builder.AddAttribute(8, "class", "shrink-0");
+            builder.OpenComponent<LucideIcon>(9);
+            builder.AddComponentParameter(10, "Name", IconName);
+            builder.AddComponentParameter(11, "Class", IconCssClass);
+            builder.CloseComponent();
+            builder.CloseElement();
         }
-        __builder.OpenElement(12, "div");
-        __builder.AddAttribute(13, "class", ContentCssClass);
+        builder.OpenElement(12, "div");
+        builder.AddAttribute(13, "class", ContentCssClass);
         // Null and empty titles are both skipped, so no empty title row takes up a grid gap.
         if (!string.IsNullOrEmpty(Data.Title))
         {
-            __builder.OpenElement(14, "div");
-            __builder.AddAttribute(15, "class", TitleCssClass);
-            __builder.AddContent(16, Data.Title);
-            __builder.CloseElement();
+            builder.OpenElement(14, "div");
+            builder.AddAttribute(15, "class", TitleCssClass);
+            builder.AddContent(16, Data.Title);
+            builder.CloseElement();
         }
         if (!string.IsNullOrEmpty(Data.Description))
         {
-            __builder.OpenElement(17, "div");
-            __builder.AddAttribute(18, "class", DescriptionCssClass);
-            __builder.AddContent(19, Data.Description);
-            __builder.CloseElement();
+            builder.OpenElement(17, "div");
+            builder.AddAttribute(18, "class", DescriptionCssClass);
+            builder.AddContent(19, Data.Description);
+            builder.CloseElement();
         }
-        __builder.CloseElement();
+        builder.CloseElement();
         // Both text and a handler are required; a handler without text, or text without a handler,
         // renders no button.
         if (!string.IsNullOrEmpty(Data.ActionText) && Data.OnAction != null)
         {
-            __builder.OpenElement(20, "button");
-            __builder.AddAttribute(21, "type", "button");
-            __builder.AddAttribute(22, "class", ActionCssClass);
-            __builder.AddAttribute(23, "onclick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, HandleAction));
-            __builder.AddContent(24, Data.ActionText);
-            __builder.CloseElement();
+            builder.OpenElement(20, "button");
+            builder.AddAttribute(21, "type", "button");
+            builder.AddAttribute(22, "class", ActionCssClass);
+            builder.AddAttribute(23, "onclick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, HandleAction));
+            builder.AddContent(24, Data.ActionText);
+            builder.CloseElement();
         }
         if (Data.ShowClose)
         {
-            __builder.OpenElement(25, "button");
-            __builder.AddAttribute(26, "type", "button");
-            __builder.AddAttribute(27, "class", CloseCssClass);
-            __builder.AddAttribute(28, "onclick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, HandleClose));
-            __builder.OpenComponent<LucideIcon>(29);
-            __builder.AddComponentParameter(30, "Name", "x");
-            __builder.AddComponentParameter(31, "Class", "h-4 w-4");
-            __builder.CloseComponent();
+            builder.OpenElement(25, "button");
+            builder.AddAttribute(26, "type", "button");
+            builder.AddAttribute(27, "class", CloseCssClass);
+            builder.AddAttribute(28, "onclick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, HandleClose));
+            builder.OpenComponent<LucideIcon>(29);
+            builder.AddComponentParameter(30, "Name", "x");
+            builder.AddComponentParameter(31, "Class", "h-4 w-4");
+            builder.CloseComponent();
             // Whitespace between the icon and the screen-reader label.
-            __builder.AddMarkupContent(32, "\n            ");
+            builder.AddMarkupContent(32, "\n            ");
             // Gives the icon-only close button an accessible name.
-            __builder.AddMarkupContent(33, "<span class=\"sr-only\">Close</span>");
-            __builder.CloseElement();
+            builder.AddMarkupContent(33, "<span class=\"sr-only\">Close</span>");
+            builder.CloseElement();
         }
         if (ShouldShowCountdown)
         {
-            __builder.OpenElement(34, "div");
-            __builder.AddAttribute(35, "class", "absolute bottom-0 left-0 right-0 h-0.5 bg-current/20");
-            __builder.OpenElement(36, "div");
-            __builder.AddAttribute(37, "class", "h-full bg-current/40");
+            builder.OpenElement(34, "div");
+            builder.AddAttribute(35, "class", "absolute bottom-0 left-0 right-0 h-0.5 bg-current/20");
+            builder.OpenElement(36, "div");
+            builder.AddAttribute(37, "class", "h-full bg-current/40");
             // Duration is in milliseconds. For example, 5000 gives "animation: bb-alert-countdown
             // 5000ms linear forwards"; hovering sets the play state to paused, so the bar stops
             // where the timer stops.
-            __builder.AddAttribute(38, "style", "animation: bb-alert-countdown " + Data.Duration.ToString() + "ms linear forwards; animation-play-state: " + (isPaused ? "paused" : "running") + ";");
-            __builder.CloseElement();
-            __builder.CloseElement();
+            builder.AddAttribute(38, "style", "animation: bb-alert-countdown " + Data.Duration.ToString() + "ms linear forwards; animation-play-state: " + (isPaused ? "paused" : "running") + ";");
+            builder.CloseElement();
+            builder.CloseElement();
         }
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 
     private async Task HandleClose()

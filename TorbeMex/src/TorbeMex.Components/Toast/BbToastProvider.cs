@@ -277,43 +277,43 @@ public class BbToastProvider : ComponentBase, IAsyncDisposable
         public bool Dismissed { get; set; }
     }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", GetContainerCssClass(EffectivePosition));
-        __builder.AddMultipleAttributes(2, AdditionalAttributes);
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", GetContainerCssClass(EffectivePosition));
+        builder.AddMultipleAttributes(2, AdditionalAttributes);
         foreach (var toast in GetToastsForPosition(null))
         {
-            __builder.OpenComponent<global::TorbeMex.Components.BbToast>(3);
-            __builder.AddComponentParameter(4, "Data", toast);
-            __builder.AddComponentParameter(5, "Class", toast.Class);
-            __builder.AddComponentParameter(6, "ShowCountdown", toast.ShowCountdown ?? ShowCountdown);
-            __builder.AddComponentParameter(7, "OnDismiss", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleDismiss(toast.Id)));
-            __builder.AddComponentParameter(8, "OnPause", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandlePause(toast.Id)));
-            __builder.AddComponentParameter(9, "OnResume", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleResume(toast.Id)));
+            builder.OpenComponent<global::TorbeMex.Components.BbToast>(3);
+            builder.AddComponentParameter(4, "Data", toast);
+            builder.AddComponentParameter(5, "Class", toast.Class);
+            builder.AddComponentParameter(6, "ShowCountdown", toast.ShowCountdown ?? ShowCountdown);
+            builder.AddComponentParameter(7, "OnDismiss", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleDismiss(toast.Id)));
+            builder.AddComponentParameter(8, "OnPause", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandlePause(toast.Id)));
+            builder.AddComponentParameter(9, "OnResume", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleResume(toast.Id)));
             // Keying by id keeps each toast's component instance, and its hover state, tied to the
             // same toast as others come and go.
-            __builder.SetKey(toast.Id);
-            __builder.CloseComponent();
+            builder.SetKey(toast.Id);
+            builder.CloseComponent();
         }
-        __builder.CloseElement();
+        builder.CloseElement();
         foreach (var customPosition in GetCustomPositions())
         {
-            __builder.OpenElement(10, "div");
-            __builder.AddAttribute(11, "class", GetContainerCssClass(customPosition));
+            builder.OpenElement(10, "div");
+            builder.AddAttribute(11, "class", GetContainerCssClass(customPosition));
             foreach (var toast in GetToastsForPosition(customPosition))
             {
-                __builder.OpenComponent<global::TorbeMex.Components.BbToast>(12);
-                __builder.AddComponentParameter(13, "Data", toast);
-                __builder.AddComponentParameter(14, "Class", toast.Class);
-                __builder.AddComponentParameter(15, "ShowCountdown", toast.ShowCountdown ?? ShowCountdown);
-                __builder.AddComponentParameter(16, "OnDismiss", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleDismiss(toast.Id)));
-                __builder.AddComponentParameter(17, "OnPause", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandlePause(toast.Id)));
-                __builder.AddComponentParameter(18, "OnResume", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleResume(toast.Id)));
-                __builder.SetKey(toast.Id);
-                __builder.CloseComponent();
+                builder.OpenComponent<global::TorbeMex.Components.BbToast>(12);
+                builder.AddComponentParameter(13, "Data", toast);
+                builder.AddComponentParameter(14, "Class", toast.Class);
+                builder.AddComponentParameter(15, "ShowCountdown", toast.ShowCountdown ?? ShowCountdown);
+                builder.AddComponentParameter(16, "OnDismiss", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleDismiss(toast.Id)));
+                builder.AddComponentParameter(17, "OnPause", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandlePause(toast.Id)));
+                builder.AddComponentParameter(18, "OnResume", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => HandleResume(toast.Id)));
+                builder.SetKey(toast.Id);
+                builder.CloseComponent();
             }
-            __builder.CloseElement();
+            builder.CloseElement();
         }
     }
 }

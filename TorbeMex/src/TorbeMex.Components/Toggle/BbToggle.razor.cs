@@ -9,23 +9,23 @@ namespace TorbeMex.Components;
 /// </summary>
 public class BbToggle : ComponentBase
 {
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<global::TorbeMex.Primitives.Toggle.BbToggle>(0);
+        builder.OpenComponent<global::TorbeMex.Primitives.Toggle.BbToggle>(0);
         // A null Pressed leaves the primitive uncontrolled, starting from DefaultPressed.
-        __builder.AddComponentParameter(1, "Pressed", Pressed);
-        __builder.AddComponentParameter(2, "PressedChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, PressedChanged));
-        __builder.AddComponentParameter(3, "DefaultPressed", DefaultPressed);
-        __builder.AddComponentParameter(4, "Disabled", Disabled);
-        __builder.AddComponentParameter(5, "class", CssClass);
+        builder.AddComponentParameter(1, "Pressed", Pressed);
+        builder.AddComponentParameter(2, "PressedChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, PressedChanged));
+        builder.AddComponentParameter(3, "DefaultPressed", DefaultPressed);
+        builder.AddComponentParameter(4, "Disabled", Disabled);
+        builder.AddComponentParameter(5, "class", CssClass);
         // Added after the fixed parameters, so unmatched caller attributes reach the primitive and
         // a duplicate replaces the value set above.
-        __builder.AddMultipleAttributes(6, AdditionalAttributes);
-        __builder.AddAttribute(7, "ChildContent", (RenderFragment)((RenderTreeBuilder __builder2) =>
+        builder.AddMultipleAttributes(6, AdditionalAttributes);
+        builder.AddAttribute(7, "ChildContent", (RenderFragment)((RenderTreeBuilder childBuilder) =>
         {
-            __builder2.AddContent(8, ChildContent);
+            childBuilder.AddContent(8, ChildContent);
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 
     [Parameter]
