@@ -38,7 +38,7 @@ public class BbDrawerContent : ComponentBase, IAsyncDisposable
     private DotNetObjectReference<BbDrawerContent>? _dotNetRef;
     private bool _isInitialized;
     private bool _disposed;
-    private readonly string _instanceId = Guid.NewGuid().ToString("N");
+    private string _instanceId = Guid.NewGuid().ToString("N");
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -266,32 +266,42 @@ public class BbDrawerContent : ComponentBase, IAsyncDisposable
     /// Each step swallows its own errors so one failed JS call does not stop the remaining
     /// teardown; this method can run both on close and on dispose.
     /// </summary>
+    /// <remarks>
+    /// The pieces are taken, and a new instance id drawn, before the first await, so an opening
+    /// that renders during the awaits sets itself up in full and this cleanup releases only what
+    /// it took.
+    /// </remarks>
     private async Task CleanupAsync()
     {
-        if (_focusTrap != null)
+        var focusTrap = _focusTrap;
+        var scrollLockCleanup = _scrollLockCleanup;
+        var dotNetRef = _dotNetRef;
+        var instanceId = _instanceId;
+        _focusTrap = null;
+        _scrollLockCleanup = null;
+        _dotNetRef = null;
+        _instanceId = Guid.NewGuid().ToString("N");
+        _isInitialized = false;
+
+        if (focusTrap != null)
         {
-            try { await _focusTrap.DisposeAsync(); } catch { }
-            _focusTrap = null;
+            try { await focusTrap.DisposeAsync(); } catch { }
         }
 
-        if (_scrollLockCleanup != null)
+        if (scrollLockCleanup != null)
         {
-            try { await _scrollLockCleanup.InvokeVoidAsync("apply"); await _scrollLockCleanup.DisposeAsync(); } catch { }
-            _scrollLockCleanup = null;
+            try { await scrollLockCleanup.InvokeVoidAsync("apply"); await scrollLockCleanup.DisposeAsync(); } catch { }
         }
 
         if (_escapeModule != null)
         {
             // The escape module is kept after close so a later opening reuses it; only the
             // listener for this instance is removed.
-            try { await _escapeModule.InvokeVoidAsync("dispose", _instanceId); } catch { }
+            try { await _escapeModule.InvokeVoidAsync("dispose", instanceId); } catch { }
         }
 
         // Disposed after the listener is removed so JS stops calling into a released reference.
-        _dotNetRef?.Dispose();
-        _dotNetRef = null;
-
-        _isInitialized = false;
+        dotNetRef?.Dispose();
     }
 
     public async ValueTask DisposeAsync()

@@ -119,7 +119,7 @@ public class BbNavigationMenuContent : ComponentBase, IAsyncDisposable
                 try
                 {
                     // A new reference is created on each opening; the closing branch below
-                    // disposes it, so there is at most one live reference at a time.
+                    // disposes it.
                     _dotNetRef = DotNetObjectReference.Create(this);
                     _keyboardCleanup = await _navModule.InvokeAsync<IJSObjectReference>(
                         "setupKeyboardNavigation",
@@ -141,15 +141,18 @@ public class BbNavigationMenuContent : ComponentBase, IAsyncDisposable
             // Cleanup when closing
             if (!isOpen && wasOpen && _keyboardCleanup != null)
             {
-                // The JS-side dispose runs before the handle is released, since the handle is no
-                // longer usable afterwards.
+                // This opening's handles are taken before the awaits, so an opening that renders
+                // during them keeps its own. The JS-side dispose runs before the handle is
+                // released, since the handle is no longer usable afterwards.
+                var keyboardCleanup = _keyboardCleanup;
+                var dotNetRef = _dotNetRef;
+                _keyboardCleanup = null;
+                _dotNetRef = null;
                 try
                 {
-                    await _keyboardCleanup.InvokeVoidAsync("dispose");
-                    await _keyboardCleanup.DisposeAsync();
-                    _keyboardCleanup = null;
-                    _dotNetRef?.Dispose();
-                    _dotNetRef = null;
+                    await keyboardCleanup.InvokeVoidAsync("dispose");
+                    await keyboardCleanup.DisposeAsync();
+                    dotNetRef?.Dispose();
                 }
                 catch
                 {
